@@ -1,0 +1,1116 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using System.Resources;
+using System.Threading;
+using System.ComponentModel;
+using System.Windows.Forms;
+ 
+namespace ImageTool
+{
+    public partial class ImageTool : Form, DownloadInterface, AlarmInterface
+    {
+        private bool VerifyImages()
+        {
+            bool verified = true;
+            foreach (DataGridViewRow row in dataGridView1.Rows)
+            {
+                if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                {
+                    string path = (string)row.Cells[(int)GridSelection.ImagePath].FormattedValue;
+                    string saddr = (string)row.Cells[(int)GridSelection.ImageStart].FormattedValue;
+                    string eaddr = (string)row.Cells[(int)GridSelection.ImageEnd].FormattedValue;
+
+                    if (!System.IO.File.Exists(path))
+                    {
+                        HandleAlarm(AlarmLevel.Error, "No such file {0} for image {1}!", path, (row.Index + 1));
+                        verified = false;
+                        break;
+                    }
+
+                    if (string.IsNullOrEmpty(saddr))
+                    {
+                        HandleAlarm(AlarmLevel.Error, "No start address specified for image {0}!", (row.Index + 1));
+                        verified = false;
+                        break;
+                    }
+
+                    if (string.IsNullOrEmpty(eaddr))
+                    {
+                        HandleAlarm(AlarmLevel.Error, "No end address specified for image {0}!", (row.Index + 1));
+                        verified = false;
+                        break;
+                    }
+                    
+                    uint start;
+                    try
+                    {
+                        start = Convert.ToUInt32(saddr, 16);
+                    }
+                    catch
+                    {
+                        HandleAlarm(AlarmLevel.Error, "Invalid start address {0} for image {1}!", saddr, (row.Index + 1));
+                        verified = false;
+                        break;
+                    }
+
+                    uint end;
+                    try
+                    {
+                        end = Convert.ToUInt32(eaddr, 16);
+                    }
+                    catch
+                    {
+                        HandleAlarm(AlarmLevel.Error, "Invalid end address {0} for image {1}!", eaddr, (row.Index + 1));
+                        verified = false;
+                        break;
+                    }
+
+                    if (start >= end)
+                    {
+                        HandleAlarm(AlarmLevel.Error, "Invalid address range {0}-{1} for image {2}!", saddr, eaddr, (row.Index + 1));
+                        verified = false;
+                        break;
+                    }
+
+                    long asize = new FileInfo(path).Length;
+                    uint msize = end - start;
+                    if (asize > msize)
+                    {
+                        HandleAlarm(AlarmLevel.Error, "Image file {0} is too large for image {1}, please adjust the memory layout!", path, (row.Index + 1));
+                        verified = false;
+                        break;
+                    }
+
+                }
+            }
+
+            return verified;
+        }
+
+        private void button_Start_Click(object sender, EventArgs e)
+        {
+            if (!CheckDeviceProfile())
+                return;
+
+            if (button_Download.Text == "Download")
+            {
+                if (!VerifyImages())
+                    return;
+
+                if (!open_Serial_Port())
+                    return;
+
+                if (!mIsUsb && (mDeviceProfile.Flash == PrivevioFlashType.NAND))
+                {
+                    close_Serial_Port();
+                    AlarmUtils.HandleAlarm(this, AlarmLevel.Warning, "NAND download via UART are not supported yet, please check the COM port and make sure the device profile matches the attached device!");
+                    return;
+                }
+
+                //clear the system message to "Progress"
+                label4.Text = "Progress:";
+                if (mIsUsb)
+                {
+                    if (mUBurnWorker == null)
+                    {
+                        mUBurnWorker = new BackgroundWorker();
+                        mUBurnWorker.WorkerSupportsCancellation = true;
+                        mUBurnWorker.DoWork += new DoWorkEventHandler(UBurnWorker_DoWork);
+                        mUBurnWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(UBurnWorker_RunWorkerCompleted);
+                    }
+
+                    if (!mUBurnWorker.IsBusy)
+                    {
+                        button_Download.Text = "Stop";
+                        mUBurnWorker.RunWorkerAsync();
+                        timer_UpdateTime.Start();
+                        buttons_cmd(false, true);
+
+                    }
+                    else
+                    {
+                        Download_UpdateLog("USB download is ongoing, please wait until it is finished.\n");
+                    }
+                    
+                    return;
+                }
+
+                if (XModem_worker == null)
+                {
+                    XModem_worker = new BackgroundWorker();
+                    XModem_worker.WorkerSupportsCancellation = true;
+                    XModem_worker.DoWork += new DoWorkEventHandler(XModem_worker_DoWork);
+                    XModem_worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(XModem_worker_RunWorkerCompleted);
+                }
+                foreach (DataGridViewRow row in dataGridView1.Rows)
+                {
+                    if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                    {
+                        if (!System.IO.File.Exists((string)row.Cells[(int)GridSelection.ImagePath].FormattedValue) || (string)row.Cells[(int)GridSelection.ImageStart].FormattedValue == "")
+                        {
+                            HandleAlarm(AlarmLevel.Error, "Image{0} file doesn't exist or you have not input the address!", (row.Index + 1));
+                            return;
+                        }
+                    }
+                    
+                }
+
+                if (!XModem_worker.IsBusy)
+                {
+                    button_Download.Text = "Stop";
+                    XModem_worker.RunWorkerAsync();
+                    timer_UpdateTime.Start();
+                    buttons_cmd(false, true);
+                }
+                else
+                {
+                    Download_UpdateLog("UART download is ongoing, please wait until it is finished.\n");
+                }
+            }
+            else if (button_Download.Text == "Stop")
+            {
+                if (mIsUsb)
+                {
+                    if (mUBurnWorker.IsBusy)
+                    {
+                        mUBurnWorker.CancelAsync();
+                    }
+                }
+                else
+                {
+                    if (XModem_worker.IsBusy)
+                    {
+                        XModem_worker.CancelAsync();
+                    }
+                }
+
+                button_Download.Text = "Download";
+            }
+
+        }
+
+        private void XModem_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            int rval = (int)e.Result;
+            mStopwatch.Stop();
+            timer_UpdateTime.Stop();
+            UpdatePassTime();
+            mStopwatch.Reset();
+            if (rval < 0)
+            {
+                if (rval == -100)
+                {
+                    Download_UpdateLog("WARN: Images download aborted!\n");
+                }
+                else
+                {
+                    Download_UpdateLog("ERROR: Images download fail!\n");
+                    HandleAlarm(AlarmLevel.Warning, "Images download fail");
+                }
+            }
+
+            close_Serial_Port();
+            buttons_cmd(true, true);
+            button_Download.Text = "Download";
+        }
+
+        private void UpdatePassTime()
+        {
+            long time = mStopwatch.ElapsedMilliseconds;
+            UInt32 min = (UInt32)(time/(1000 * 60));
+            UInt32 sec = (UInt32)(time/1000 % 60);
+            UInt32 ms = (UInt32)(time % 1000);
+            label42.Text = String.Format("{0:D2}:{1:D2}.{2:D3}", min, sec, ms);
+        }
+
+        private void timer_UpdateTime_Tick(object sender, EventArgs e)
+        {
+            UpdatePassTime();
+        }
+
+        private void comboBox_COM_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (!serialPort1.IsOpen)
+            {
+                serialPort1.PortName = HwInfoUtils.GetSerialPortName((string)comboBox_COM.SelectedItem);
+            }
+        }
+
+        private void comboBox_Baudrate_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            if (!serialPort1.IsOpen)
+            {
+                serialPort1.BaudRate = Convert.ToInt32(comboBox_Baudrate.SelectedItem);
+            }
+            mXModem.baudrate = Convert.ToInt32(comboBox_Baudrate.SelectedItem);
+        }
+
+        private void richTextBox1_TextChanged(object sender, EventArgs e)
+        {
+            richTextBox1.Select();
+            richTextBox1.Select(richTextBox1.TextLength, 0);
+            richTextBox1.ScrollToCaret();  
+        }
+
+        private void textBox_EraseAddr_LostFocus(object sender, EventArgs e)
+        {
+            if ((Convert.ToUInt32(textBox_EraseAddr.Text, 16)& 0xfff) != 0)
+            {
+                HandleAlarm(AlarmLevel.Warning, "Flash start address need to be 4kb aligned!");
+            }
+        }
+
+        public bool Download_OpenSerialPort()
+        {
+            return open_Serial_Port();
+        }
+
+        public void Download_CloseSerialPort()
+        {
+            close_Serial_Port();
+        }
+
+        public bool Download_IsSerialPortOpen()
+        {
+            return serialPort1.IsOpen;
+        }
+
+        public bool Download_IsUsb()
+        {
+            return mIsUsb;
+
+        }
+
+        public void Download_UpdateLog(string log)
+        {
+            richTextBox1.AppendText(log);
+        }
+
+        /* Load Flashloader binary into IMEM via USB */
+        public int Download_UsbPrepare(BackgroundWorker worker)
+        {
+            int ret = 0;
+
+            if (worker.CancellationPending)
+                return UErrno.ABORTED;
+
+            /* Select USB interface */
+            ret = Uburn_Activate();
+            if (ret != UErrno.SUCCESS)
+                return ret;
+
+            if (worker.CancellationPending)
+                return UErrno.ABORTED;
+
+            /* Handshake */
+            ret = Uburn_Handshake();
+            if (ret != UErrno.SUCCESS)
+                return ret;
+
+            if (worker.CancellationPending)
+                return UErrno.ABORTED;
+
+            /* Download flashloader */
+            ret = Uburn_DownloadFloader();
+            if (ret != UErrno.SUCCESS)
+                return ret;
+
+            if (worker.CancellationPending)
+                return UErrno.ABORTED;
+
+            /* Select USB interface */
+            ret = Uburn_Activate();
+            if (ret != UErrno.SUCCESS)
+                return ret;
+
+            if (worker.CancellationPending)
+                return UErrno.ABORTED;
+
+            ret = Uburn_QueryDeviceInfo();
+            
+            return ret;
+
+        }
+
+        /* Load Flashloader binary into IMEM via UART */
+        public int Download_XmPrepare(BackgroundWorker worker)
+        {
+            int ret = 0;
+
+            ret = EnterUartDownloadMode();
+            if (ret < 0)
+                return ret;
+
+            serialPort1.DiscardInBuffer();
+            serialPort1.DiscardOutBuffer();
+            switch_baudrate_to(mDeviceProfile.FloaderBaudrate);
+
+            ret = download_images(worker, true);
+            if (ret < 0)
+                return ret;
+
+            Thread.Sleep(20);
+            serialPort1.DiscardInBuffer();      
+            switch_baudrate_to(mDeviceProfile.FloaderBaudrate);
+
+            return 0;
+        }
+
+        public UDeviceInfo Download_UsbGetDeviceInfo()
+        {
+            return mDeviceInfo;
+        }
+
+        public int Download_UsbCheckNandBadBlock(UInt32 address, out byte status)
+        {
+            return mUBurn.NAND_CheckBadBlock(address, out status);
+        }
+
+        public int Download_UsbCheckNandPageStatus(UInt32 address, out byte status)
+        {
+            return mUBurn.NAND_CheckNandPageStatus(address, out status);
+        }
+
+        public int Download_UsbCheckNandBlockStatus(UInt32 address, out byte blockStatus, ref UInt64[] pageStatus)
+        {
+            return mUBurn.NAND_CheckNandBlockStatus(address, out blockStatus, ref pageStatus);
+        }
+
+        public int Download_UsbMarkBadBlock(UInt32 address, bool bad)
+        {
+            int ret;
+            if (bad)
+            {
+                ret = mUBurn.NAND_MarkBadBlock(address);
+            }
+            else
+            {
+                ret = mUBurn.NAND_EraseFlashBlock(address, true);
+            }
+            return ret;
+        }
+
+        public int Download_XmReadNorStatusRegister(ref byte status, byte cmd, byte len)
+        {
+            int ret = UErrno.SUCCESS;
+            if (mXModem.ReadStatusRegister(ref status, cmd, len) == 0)
+            {
+                ret = 1;
+            }
+            return ret;
+        }
+
+        public int Download_XmWriteNorStatusRegister(byte cmd, byte len, byte[] status)
+        {
+            int ret = UErrno.SUCCESS;
+            if (mXModem.WriteStatusRegister(cmd, len, status) == 0)
+            {
+                ret = 1;
+            }
+            return ret;
+        }
+
+        public int Download_UsbReadNorStatusRegister(ref byte[] status, byte cmd, byte len)
+        {
+            return mUBurn.NOR_ReadStatusRegister(ref status, cmd, len);
+        }
+
+        public int Download_UsbReadNandStatusRegister(byte cmd, byte address, out byte status)
+        {
+            return mUBurn.NAND_ReadStatusRegister(cmd, address, out status);
+        }
+
+        public int Download_UsbWriteNorStatusRegister(byte cmd, byte len, byte[] status)
+        {
+            return mUBurn.NOR_WriteStatusRegister(cmd, len, status);
+
+        }
+
+        public int Download_UsbWriteNandStatusRegister(byte cmd, byte address, byte status)
+        {
+            return mUBurn.NAND_WriteStatusRegister(cmd, address, status);
+        }
+
+        public void HandleAlarm(AlarmLevel level, string text)
+        {
+            AlarmUtils.HandleAlarm(this, level, text);
+        }
+
+        public void HandleAlarm(AlarmLevel level, string format, params object[] objects)
+        {
+            AlarmUtils.HandleAlarm(this, level, format, objects);
+        }
+
+        private int Uburn_Activate()
+        {
+            return mUBurn.Activate();
+        }
+
+        private bool Uburn_IsNand()
+        {
+            return mUBurn.IsBootFromNAND();
+        }
+
+        /* Query the connected device */
+        private int Uburn_QueryDeviceInfo()
+        {
+            int ret = mUBurn.Query(ref mDeviceInfo, mRtSettings.ProgramConfig);
+            if (ret != UErrno.SUCCESS)
+            {
+                HandleAlarm(AlarmLevel.Error, "Fail to query device info: {0}.", UErrno.GetErrorText(ret));
+                return ret;
+            }
+
+            /* Print the device info */
+            Download_UpdateLog("Device info:\n");
+            Download_UpdateLog(String.Format("* DID:0x{0:X4}\n", mDeviceInfo.DID));
+            Download_UpdateLog(String.Format("* ImageType:0x{0:X4}\n", mDeviceInfo.ImageType));
+            Download_UpdateLog(String.Format("* CmdSetVersion:{0}.{1}\n", (mDeviceInfo.CmdSetVersion >> 8) & 0xff, mDeviceInfo.CmdSetVersion & 0xff));
+            if (mDeviceInfo.BootMediaType == PrivevioFlashType.NAND)
+            {
+                Download_UpdateLog("* BootMediaType:NAND\n");
+                Download_UpdateLog(String.Format("* FlashMID:0x{0:X2}\n", mDeviceInfo.FlashMID));
+                if (mDeviceInfo.FlashMID == 0x2c)
+                {
+                    Download_UpdateLog(String.Format("* FlashDID:0x{0:X4}\n", mDeviceInfo.FlashDID));
+                }
+                else
+                {
+                    Download_UpdateLog(String.Format("* FlashDID:0x{0:X2}\n", mDeviceInfo.FlashDID & 0xff));
+                }
+                Download_UpdateLog(String.Format("* FlashMFG:{0}\n", mDeviceInfo.FlashMFG));
+                Download_UpdateLog(String.Format("* FlashModel:{0}\n", mDeviceInfo.FlashModel));
+                Download_UpdateLog(String.Format("* FlashCapacity:{0}Gb/{1}MB\n", mDeviceInfo.FlashCapacity / 1024 / 1024 / 128, (mDeviceInfo.FlashCapacity / 1024) / 1024));
+                Download_UpdateLog(String.Format("* FlashBlockSize:{0}KB\n", mDeviceInfo.FlashBlockSize / 1024));
+                Download_UpdateLog(String.Format("* FlashPageSize:{0}B\n", mDeviceInfo.FlashPageSize));
+                Download_UpdateLog(String.Format("* FlashOobSize:{0}B\n", mDeviceInfo.FlashOobSize));
+                Download_UpdateLog(String.Format("* FlashPagesPerBlock:{0}\n", mDeviceInfo.FlashPagesPerBlock));
+                Download_UpdateLog(String.Format("* FlashBlocksPerLun:{0}\n", mDeviceInfo.FlashBlocksPerLun));
+                Download_UpdateLog(String.Format("* FlashLunsPerTarget:{0}\n", mDeviceInfo.FlashLunsPerTarget));
+                Download_UpdateLog(String.Format("* FlashTargets:{0}\n", mDeviceInfo.FlashTargets));
+                Download_UpdateLog(String.Format("* FlashMaxBadBlocksPerLun:{0}\n", mDeviceInfo.FlashMaxBadBlocksPerLun));
+                Download_UpdateLog(String.Format("* FlashReqHostEccLevel:{0}\n", mDeviceInfo.FlashReqHostEccLevel));
+            }
+            else
+            {
+                Download_UpdateLog("* BootMediaType:NOR\n");
+                Download_UpdateLog(String.Format("* FlashMID:0x{0:X2}\n", mDeviceInfo.FlashMID));
+                Download_UpdateLog(String.Format("* FlashDID:0x{0:X4}\n", mDeviceInfo.FlashDID));
+            }
+
+            /* Check boot media type */
+            if (mDeviceInfo.BootMediaType != mDeviceProfile.Flash)
+            {
+                string format = String.Format("Flash type mis-match:\n* Device: {0}\n* Device Profile: {1}\n", mDeviceInfo.BootMediaType.ToString(), mDeviceProfile.Flash.ToString());
+                HandleAlarm(AlarmLevel.Error, "{0}Please select a proper device profile for the attached device.", format);
+                Download_UpdateLog("ERROR: " + format);
+                return UErrno.D_PROFILE_DEVICE_MISMATCH;
+            }
+            
+            /* Check NAND host ECC level */
+            if (mDeviceInfo.BootMediaType == PrivevioFlashType.NAND)
+            {
+                if (mDeviceInfo.FlashReqHostEccLevel > 0)
+                {
+                    HandleAlarm(AlarmLevel.Error, "Unsupported NAND flash model, which has no internal ECC and requires {0} bit host ECC.", mDeviceInfo.FlashReqHostEccLevel);
+                    Download_UpdateLog("ERROR: Unsupported NAND flash model!\n");
+                    return UErrno.D_PROFILE_DEVICE_MISMATCH;
+                }
+                foreach (DataGridViewRow row in dataGridView1.Rows)
+                {
+                    if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                    {
+                        if (row.Cells[(int)GridSelection.ImageSelected].FormattedValue != null)
+                        {
+                            string name = Convert.ToString(row.Cells[(int)GridSelection.ImageName].FormattedValue);
+                            UInt32 saddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageStart].FormattedValue, 16);
+                            UInt32 eaddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageEnd].FormattedValue, 16);
+                            if (((saddr % mDeviceInfo.FlashBlockSize) != 0) || ((eaddr % mDeviceInfo.FlashBlockSize) != 0))
+                            {
+                                HandleAlarm(AlarmLevel.Error, "{0} address range 0x{1:X8}-0x{2:X8} not aligned to NAND block size 0x{3:X}.", name, saddr, eaddr, mDeviceInfo.FlashBlockSize);
+                                Download_UpdateLog(String.Format("ERROR: {0} address range not aligned\n", name));
+                                return UErrno.D_PROFILE_DEVICE_MISMATCH;
+                            }
+                        }
+                    }
+                }
+            }
+
+            return ret;
+        }      
+
+        private int UBurn_CheckFlashLock(
+            out bool isLocked,
+            out byte protection)
+        {
+            int ret;
+            protection = 0;
+            isLocked = false;
+
+            if (Uburn_IsNand())
+            {
+                byte blkprot = 0x38;
+                if ((mDeviceInfo.FlashMID == 0xEF) || (mDeviceInfo.FlashMID == 0x2C))
+                {
+                    blkprot = 0x78;
+                }
+                ret = mUBurn.NAND_ReadStatusRegister(0xf, 0xa0, out protection);
+                if ((ret == UErrno.SUCCESS) && ((protection & blkprot) != 0))
+                {
+                    isLocked = true;
+                }
+            }
+            else
+            {
+                byte[] rdr = new byte[2];
+                byte blkprot = 0x3C;
+                ret = mUBurn.NOR_ReadStatusRegister(ref rdr, 5, 1);
+                if (ret == UErrno.SUCCESS)
+                {
+                    protection = rdr[0];
+                    if ((protection & blkprot) != 0)
+                    {
+                        isLocked = true;
+                    }
+                }
+            }
+
+            return ret;
+        }
+
+        private int UBurn_CheckAndProcessFlashLock(bool isErase, out bool needUnlock, out byte protection)
+        {
+            int ret;
+            bool locked;
+            int processSwitch = isErase ? mRtSettings.FlashProtectionProcessForErase : mRtSettings.FlashProtectionProcessForDownload;
+
+            needUnlock = false;
+            protection = 0;
+           
+            ret = UBurn_CheckFlashLock(out locked, out protection);
+            if (ret != UErrno.SUCCESS)
+            {
+                Download_UpdateLog(String.Format("ERROR: Flash protection check fail({0})!\n", ret));
+                return ret;
+            }
+
+            if (locked)
+            {
+                Download_UpdateLog("WARNING: Flash block protection detected!\n");
+
+                if (processSwitch == DeviceProperty.FLASH_PROTECTION_PROCESS_ASK)
+                {
+                    processSwitch = ConfirmFlashProtectionProcess(protection, isErase);
+                }
+
+                if (processSwitch == DeviceProperty.FLASH_PROTECTION_PROCESS_REMOVE)
+                {
+                    needUnlock = true;
+                    Download_UpdateLog("Remove the flash block protection...\n");
+                    ret = UBurn_UnlockFlash();
+                    if (ret != UErrno.SUCCESS)
+                    {
+                        Download_UpdateLog("ERROR: Fail to remove the flash block protection!\n");
+                        return ret;
+                    }
+                }
+                else if (processSwitch == DeviceProperty.FLASH_PROTECTION_PROCESS_ABORT)
+                {
+                    Download_UpdateLog("WARNING: Operation aborted for block protection.\n");
+                    return UErrno.ABORTED;
+                }
+                else
+                {
+                    Download_UpdateLog("WARNING: Trying to operate with block protection!\n");
+                }
+            }
+
+            return UErrno.SUCCESS;
+
+        }
+
+        private int UBurn_UnlockFlash()
+        {
+            return UBurn_LockFlash(0);
+        }
+        
+        private int UBurn_LockFlash(byte protection)
+        {
+            int ret;
+
+            if (Uburn_IsNand())
+            {
+                ret = mUBurn.NAND_WriteStatusRegister(0x1f, 0xa0, protection);
+            }
+            else
+            {
+                byte[] protections = new byte[1];
+                protections[0] = protection;
+                ret = mUBurn.NOR_WriteStatusRegister(1, 1, protections);
+            }
+
+            return ret;
+        }
+
+        private int HandleConfirmFlashProtectionProcess(byte protection, bool isErase)
+        {
+            int ret;
+            bool remember = isErase ? rememberFlashProtectionProcessForEraseToolStripMenuItem.Checked : rememberFlashProtectionProcessForDownloadToolStripMenuItem.Checked;
+            using (FlashProtectionProcessConfirmForm form = new FlashProtectionProcessConfirmForm(this, protection, remember))
+            {
+                form.ShowDialog();
+                if (form.RememberFollowUpAction)
+                {
+                    if (isErase)
+                    {
+                        mRtSettings.FlashProtectionProcessForErase = form.FollowUpAction;
+                        rememberFlashProtectionProcessForEraseToolStripMenuItem.Checked = true;
+                    }
+                    else
+                    {
+                        mRtSettings.FlashProtectionProcessForDownload = form.FollowUpAction;
+                        rememberFlashProtectionProcessForDownloadToolStripMenuItem.Checked = true;
+                    }
+                }
+                ret = form.FollowUpAction;
+            }
+
+            return ret;
+        }
+
+        private int ConfirmFlashProtectionProcess(byte protection, bool isErase)
+        {
+            int ret = UErrno.SUCCESS;
+            if (this.InvokeRequired)
+            {
+                ret = (int)this.Invoke(new ConfirmFlashProtectionDelegate(HandleConfirmFlashProtectionProcess), new object[] { protection, isErase });
+            }
+            else
+            {
+                ret = HandleConfirmFlashProtectionProcess(protection, isErase);
+            }
+            return ret;
+        }
+
+        private void UBurnWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            int ret;
+            int ret2 = UErrno.SUCCESS;
+
+            try
+            {
+                /* Select USB interface */
+                ret = Uburn_Activate();
+                if (ret != UErrno.SUCCESS)
+                {
+                    e.Result = ret;
+                    return;
+                }
+
+                /* Prepare for the download */
+                progressBar1.Value = 0;
+                Download_UpdateLog("USB download started...\n");
+                
+                if (mUBurnWorker.CancellationPending)
+                {
+                    e.Result = UErrno.ABORTED;
+                    return;
+                }
+
+                /* Handshake */
+                ret = Uburn_Handshake();
+                if (ret != UErrno.SUCCESS)
+                {
+                    Download_UpdateLog("ERROR: Handshake fail!\n");
+                    e.Result = ret;
+                    return;
+                }
+
+                /* Download flashloader */
+                ret = Uburn_DownloadFloader();
+                if (ret != UErrno.SUCCESS)
+                {
+                    e.Result = ret;
+                    Download_UpdateLog("ERROR: Flashloader download fail!\n");
+                    return;
+                }
+                
+                if (mUBurnWorker.CancellationPending)
+                {
+                    e.Result = UErrno.ABORTED;
+                    return;
+                }
+
+                /* Select USB interface */
+                ret = Uburn_Activate();
+                if (ret != UErrno.SUCCESS)
+                {
+                    e.Result = ret;
+                    Download_UpdateLog("ERROR: Flashloader boot fail!\n");
+                    return;
+                }
+                
+                if (mUBurnWorker.CancellationPending)
+                {
+                    e.Result = UErrno.ABORTED;
+                    return;
+                }
+
+                /* Get basic device info */
+                ret = Uburn_QueryDeviceInfo();
+                if (ret != UErrno.SUCCESS)
+                {
+                    e.Result = ret;
+                    Download_UpdateLog("ERROR: Device query fail!\n");
+                    return;
+                }
+                
+                if (mUBurnWorker.CancellationPending)
+                {
+                    e.Result = UErrno.ABORTED;
+                    return;
+                }
+
+                byte protection;
+                bool needUnlock;
+                ret = UBurn_CheckAndProcessFlashLock(false, out needUnlock, out protection);
+                if (ret != UErrno.SUCCESS)
+                {
+                    e.Result = ret;
+                    return;
+                }
+
+                mStopwatch.Start();
+
+                ret = UBurn_DownloadImage();
+
+                if (needUnlock)
+                {
+                    Download_UpdateLog("Restore the flash block protection...\n");
+                    ret2 = UBurn_LockFlash(protection);
+                    if (ret2 != UErrno.SUCCESS)
+                    {
+                        Download_UpdateLog(String.Format("ERROR: Fail to restore the flash block protection ({0})!\n", ret2));
+                    }
+                }
+
+                if (ret != UErrno.SUCCESS)
+                {                   
+                    e.Result = ret;
+                    return;
+                }
+
+                if (ret2 != UErrno.SUCCESS)
+                {
+                    e.Result = ret2;
+                    return;
+                }
+
+                e.Result = UErrno.SUCCESS;
+
+                if (mUBurnWorker.CancellationPending)
+                    return;
+                
+                /* Reset and run */
+                if (toolStripMenuItem_ResetAfterDownload.Checked)
+                {
+                    ret = mUBurn.NextOperation(1, 0);
+                    if (ret != UErrno.SUCCESS)
+                    {
+                        Download_UpdateLog("WARNING: Device reset fail!\n");
+                    }
+                    
+                }
+            }
+            catch (Exception ex)
+            {
+                e.Result = UErrno.INTERNAL_EXCEPTION;
+                Console.WriteLine("USB download exception: " + ex.Message);
+            }
+
+        }
+
+        private int UBurn_TxFloaderData(string imagePath, UInt32 imageAddr)
+        {
+            int ret = UErrno.SUCCESS;
+            byte[] buf = new byte[2048];
+            long TXsum = 0;
+            long totoalLen;
+            int rlen;
+
+            using (Stream syncStream = System.IO.File.Open(imagePath, FileMode.Open, FileAccess.Read))
+            {
+                UInt32 addr = imageAddr;
+                totoalLen = syncStream.Length;
+                TXsum = 0;
+                rlen = syncStream.Read(buf, 0, 2048);
+                while (rlen > 0)
+                {
+                    ret = mUBurn.Transfer(buf, 0, rlen, 2048, addr, true);
+                    if (ret != UErrno.SUCCESS)
+                    {
+                        break;
+                    }
+
+                    TXsum += rlen;
+                    if (TXsum >= totoalLen)
+                    {
+                        break;
+                    }
+
+                    addr += (UInt32)rlen;
+                    rlen = syncStream.Read(buf, 0, 2048);
+                }
+
+                syncStream.Close();
+            }
+
+            if (ret == UErrno.SUCCESS)
+            {
+                Console.WriteLine("Floader TX done: image length = {0} TX size = {1}", totoalLen, TXsum);
+            }
+            else
+            {
+                Console.WriteLine("Floader TX fail: image length = {0} TX size = {1} error = {2}", totoalLen, TXsum, UErrno.GetErrorText(ret));
+            }
+
+            return ret;
+        }
+
+        private UInt32 UBurn_GetBlockAlignedNandAddress(UInt32 address)
+        {
+            return address - (address % mDeviceInfo.FlashBlockSize);
+        }
+
+        private int UBurn_TxImageData(string imageName, string imagePath, UInt32 startAddr, UInt32 endAddr)
+        {
+            int ret = UErrno.SUCCESS;
+            byte[] buf = new byte[4096];
+            int tlen = (int)mDeviceInfo.FlashPageSize;
+            long TXsum = 0;
+            long imageLen;
+            int rlen;
+
+            using (Stream syncStream = System.IO.File.Open(imagePath, FileMode.Open, FileAccess.Read))
+            {
+                Download_UpdateLog(imageName + " download...\n");
+                label4.Text = imageName + ":";
+
+                imageLen = syncStream.Length;
+
+                Console.WriteLine("Image {0} TX: length = 0x{1:X} startAddr = 0x{2:X} endAddr = 0x{3:X}", imageName, imageLen, startAddr, endAddr);
+
+                TXsum = 0;
+                rlen = syncStream.Read(buf, 0, tlen);
+
+                if (Uburn_IsNand())
+                {
+                    UInt32 alignedAddr = UBurn_GetBlockAlignedNandAddress(startAddr);
+                    UInt32 addr = alignedAddr;
+
+                    while (rlen > 0)
+                    {
+                        if (addr >= endAddr)
+                        {
+                            Console.WriteLine("Image TX fail: overrange addr = 0x{0:X} end addr = 0x{1:X}", addr, endAddr);
+                            ret = UErrno.IMG_TOO_LARGE;
+                            break;
+                        }
+
+                        ret = mUBurn.Transfer(buf, 0, rlen, tlen, addr, false);
+                        if (ret == UErrno.SUCCESS)
+                        {
+                            alignedAddr = UBurn_GetBlockAlignedNandAddress(addr);
+                            addr += mDeviceInfo.FlashPageSize;
+                            UInt32 nextAlignedAddr = UBurn_GetBlockAlignedNandAddress(addr);
+                            TXsum += rlen;
+
+                            /* Only the programming progress per block for NAND to improve performance */
+                            if (nextAlignedAddr > alignedAddr)
+                            {
+                                progressBar1.Value = (Int32)((100 * TXsum) / imageLen);
+                            }
+                            if (TXsum >= imageLen)
+                            {
+                                progressBar1.Value = 100;
+                                Console.WriteLine("Image TX done: image length = 0x{0:X} TX size = 0x{1:X}", imageLen, TXsum);
+                                break;
+                            }
+                            rlen = syncStream.Read(buf, 0, tlen);
+                        }
+                        else if ((ret == UErrno.NAND_PROG_FAIL) || (ret == UErrno.NAND_WR_FAIL))
+                        {
+                            /* Handle program page error, rollback to last page */
+                            Console.WriteLine("STX rollback from ADDR=0x{0:X8} txSum={1:X}", addr, TXsum);
+                            alignedAddr = UBurn_GetBlockAlignedNandAddress(addr);
+                            Int64 rbackSize = (Int64)(addr - alignedAddr) + rlen;
+                            if (addr > alignedAddr)
+                            {
+                                TXsum -= (addr - (Int64)tlen - alignedAddr);
+                            }
+                            syncStream.Seek(-rbackSize, SeekOrigin.Current);
+                            addr = alignedAddr + mDeviceInfo.FlashBlockSize;
+                            rlen = syncStream.Read(buf, 0, tlen);
+                            Console.WriteLine("STX rollback to ADDR=0x{0:X8} with SIZE=0x{1:X8} txSum={2:X}", addr, rbackSize, TXsum);
+                        }
+                        else
+                        {
+                            Console.WriteLine("Fail to TX image {0}: {1}", imageName, ret);
+                            break;
+                        }
+                    }
+                }
+                else
+                {
+                    UInt32 addr = startAddr;
+                    while (rlen > 0)
+                    {
+                        ret = mUBurn.Transfer(buf, 0, rlen, tlen, addr, false);
+                        if (ret != UErrno.SUCCESS)
+                        {
+                            Console.WriteLine("Image TX error: addr = {0:X8} TX size = {1:X}", addr, TXsum);
+                            break;
+                        }
+
+                        addr += (UInt32)rlen;
+
+                        TXsum += rlen;
+                        progressBar1.Value = (Int32)((100 * TXsum) / imageLen);
+                        if (TXsum >= imageLen)
+                        {
+                            Console.WriteLine("Image TX done: image length = 0x{0:X} TX size = 0x{1:X}", imageLen, TXsum);
+                            break;
+                        }
+
+                        rlen = syncStream.Read(buf, 0, tlen);
+                    }
+                }
+
+                if (ret == UErrno.SUCCESS)
+                {
+                    Download_UpdateLog(imageName + " download done.\n");
+                }
+                else
+                {
+                    Download_UpdateLog(String.Format("ERROR: " + imageName + " download fail, {0}!\n", UErrno.GetErrorText(ret)));
+                }
+
+                syncStream.Close();
+            }
+
+            return ret;
+        }
+
+        private int Uburn_Handshake()
+        {
+            int ret = UErrno.SUCCESS;
+            ret = mUBurn.Handshake();
+            switch (ret)
+            {
+                case UErrno.SUCCESS:
+                    /* Handshake successful */
+                    break;
+                case UErrno.D_HANDSHAKE_TMO:
+                    /* Handshake timed out, may be it is beyond boot period */
+                    break;
+                default:
+                    Console.WriteLine("Handshake fail: {0}", UErrno.GetErrorText(ret));
+                    break;
+            }
+            return ret;
+        }
+
+        private int Uburn_DownloadFloader()
+        {
+            int ret = UErrno.SUCCESS;
+
+            mUBurn.Reset();
+
+            Console.WriteLine("Download flashloader");
+
+            ret = UBurn_TxFloaderData(mDeviceProfile.Floader, mDeviceProfile.FloaderAddress);
+            if (ret == UErrno.SUCCESS)
+            {
+                ret = mUBurn.EndTransfer();
+            }
+
+            return ret;
+        }
+
+        private int UBurn_DownloadImage()
+        {
+            int ret = UErrno.SUCCESS;
+            int numImages = 0;
+            bool isEraseFlash = false;
+
+            if ((mRtSettings.ProgramConfig & UBurn.PROG_CONF_EMBBED_ERASE_MASK) == 0)
+            {
+                /* No embbed erase support, do erase operation in the loader */
+                isEraseFlash = true;
+            }
+            
+            mUBurn.Reset();
+
+            if (mUBurnWorker.CancellationPending)
+                return UErrno.ABORTED;
+                
+            if (isEraseFlash)
+            {
+                ret = UBurn_EraseFlash();
+                if (ret != UErrno.SUCCESS && ret != UErrno.ABORTED)
+                {
+                    Download_UpdateLog(String.Format("ERROR: Erase flash fail, {0}!\n", UErrno.GetErrorText(ret)));
+                    return ret;
+                }
+            }
+
+            if (mUBurnWorker.CancellationPending)
+                return UErrno.ABORTED;
+
+            /* Transfer each image */
+            foreach (DataGridViewRow row in dataGridView1.Rows)
+            {
+                if (mUBurnWorker.CancellationPending)
+                    return UErrno.ABORTED;
+
+                if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                {
+                    UInt32 startAddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageStart].FormattedValue, 16);
+                    UInt32 endAddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageEnd].FormattedValue, 16);
+                    string imagePath = (string)row.Cells[(int)GridSelection.ImagePath].FormattedValue;
+                    string imageName = (string)row.Cells[(int)GridSelection.ImageName].FormattedValue;
+
+                    numImages ++;
+
+                    ret = UBurn_TxImageData(imageName, imagePath, startAddr, endAddr);
+
+                    if (ret != UErrno.SUCCESS)
+                        break;
+
+                    if (mUBurnWorker.CancellationPending)
+                        return UErrno.ABORTED;
+
+                    ret = UBurn_Checksum(startAddr, endAddr, imagePath);
+                    if (ret != UErrno.SUCCESS)
+                    {
+                        Download_UpdateLog(String.Format("ERROR: {0} checksum fail, {1}!\n", imageName, UErrno.GetErrorText(ret)));
+                        break;
+                    }
+                    
+                }
+            }
+
+            if (numImages == 0)
+            {
+                Download_UpdateLog("No images selected!\n");
+            }
+            else if ((ret == UErrno.SUCCESS) && (numImages > 0))
+            {
+                Download_UpdateLog("All images download done.\n");
+            }
+
+            return ret;
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ImageTool
+{
+    [Serializable()]
+    public class RtImageInfoList:List<RtImageInfo>
+    {
+        public RtImageInfoList()
+        {
+        }
+
+        public RtImageInfoList(RtImageInfoList list)
+        {
+            this.Clear();
+            this.AddRange(list);
+
+        }
+
+        public void AddRange(RtImageInfoList list)
+        {
+            if (list != null && list.Count > 0)
+            {
+                for (int i = 0; i < list.Count; i++)
+                {
+                    Add(new RtImageInfo(list[i]));
+                }
+            }
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (obj == null)
+                return false;
+            if (!obj.GetType().Equals(this.GetType()))
+                return false;
+
+            RtImageInfoList imageInfoList = obj as RtImageInfoList;
+            if (imageInfoList.Count != this.Count)
+                return false;
+            for (int i = 0; i < this.Count; i++)
+            {
+                if (!this[i].Equals(imageInfoList[i]))
+                    return false;
+            }
+            return true;
+        }
+
+        public override int GetHashCode()
+        {
+            return this.Count;
+        }
+    }
+}
