@@ -7,7 +7,7 @@ namespace ImageTool
         public static DialogResult Show(string message, string title)
         {
         	DialogResult result;
-            using (AlarmForm alarmform = new AlarmForm())
+            using (ConfirmForm alarmform = new ConfirmForm())
             {
             	result = alarmform.ShowDialog(message, title);
             }

@@ -82,7 +82,7 @@ namespace ImageTool
             else
             {
                 advancedToolStripMenuItem.Visible = true;
-                if (mRtSettings.ExpertMode == (int)PrivevioUsbDevID.AmebaZ_BD)
+                if (mRtSettings.ExpertMode == AdvancedFeatureKey)
                 {
                     button_Read.Visible = true;
                 }
@@ -90,8 +90,8 @@ namespace ImageTool
 
             toolStripMenuItem_ResetAfterDownload.Checked = (mRtSettings.BootConfig == (int)PrivevioBootCfg.DEFAULT ? false : true);
 
-            rememberFlashProtectionProcessForDownloadToolStripMenuItem.Checked = (mRtSettings.FlashProtectionProcessForDownload == (int)PrivevioFlashProtectionProcess.NONE ? false : true);
-            rememberFlashProtectionProcessForEraseToolStripMenuItem.Checked = (mRtSettings.FlashProtectionProcessForErase == (int)PrivevioFlashProtectionProcess.NONE ? false : true);
+            rememberFlashProtectionProcessForDownloadToolStripMenuItem.Checked = (mRtSettings.FlashProtectionProcessForDownload == RtSettings.FlashProtectionProcessPrompt ? false : true);
+            rememberFlashProtectionProcessForEraseToolStripMenuItem.Checked = (mRtSettings.FlashProtectionProcessForErase == RtSettings.FlashProtectionProcessPrompt ? false : true);
 
             ShowTabPage(tabPage_Generate, adv);
             ShowTabPage(tabPage_Encrypt, adv);
@@ -191,24 +191,24 @@ namespace ImageTool
                     ImageInfo imageInfo = new ImageInfo();
                     RtImageInfo rtImageInfo = new RtImageInfo();
 
-                    if (row.Cells[(int)ImageToolDownloadGridIndex.ImageName].Value != null     ||
-                        row.Cells[(int)ImageToolDownloadGridIndex.StartAddress].Value != null  ||
-                        row.Cells[(int)ImageToolDownloadGridIndex.EndAddress].Value != null
+                    if (row.Cells[ImageDownloadTableColumnIndexImageName].Value != null     ||
+                        row.Cells[ImageDownloadTableColumnIndexStartAddress].Value != null  ||
+                        row.Cells[ImageDownloadTableColumnIndexEndAddress].Value != null
                         )
                     {
-                        rtImageInfo.Enabled = (bool)row.Cells[(int)ImageToolDownloadGridIndex.Enable].Value;
-                        if (row.Cells[(int)ImageToolDownloadGridIndex.ImageName].Value == null ||
-                            String.IsNullOrEmpty(row.Cells[(int)ImageToolDownloadGridIndex.ImageName].Value.ToString()))
+                        rtImageInfo.Enabled = (bool)row.Cells[ImageDownloadTableColumnIndexEnabled].Value;
+                        if (row.Cells[ImageDownloadTableColumnIndexImageName].Value == null ||
+                            String.IsNullOrEmpty(row.Cells[ImageDownloadTableColumnIndexImageName].Value.ToString()))
                         {
                             rtImageInfo.ImagePath = null;
                         }
                         else
                         {
-                            rtImageInfo.ImagePath = row.Cells[(int)ImageToolDownloadGridIndex.ImagePath].Value.ToString();
+                            rtImageInfo.ImagePath = row.Cells[ImageDownloadTableColumnIndexImagePath].Value.ToString();
                         }
 
-                        if (row.Cells[(int)ImageToolDownloadGridIndex.ImageName].Value == null ||
-                            String.IsNullOrEmpty(row.Cells[(int)ImageToolDownloadGridIndex.ImageName].Value.ToString()))
+                        if (row.Cells[ImageDownloadTableColumnIndexImageName].Value == null ||
+                            String.IsNullOrEmpty(row.Cells[ImageDownloadTableColumnIndexImageName].Value.ToString()))
                         {
                             HandleAlarm(
                                 AlarmLevel.Error,
@@ -218,17 +218,17 @@ namespace ImageTool
                         }
                         else
                         {
-                            imageInfo.ImageName = row.Cells[(int)ImageToolDownloadGridIndex.ImageName].Value.ToString();
+                            imageInfo.ImageName = row.Cells[ImageDownloadTableColumnIndexImageName].Value.ToString();
                         }
 
                         try
                         {
-                            imageInfo.StartAddress = Convert.ToUInt32(row.Cells[(int)ImageToolDownloadGridIndex.StartAddress].Value.ToString(), 16);
+                            imageInfo.StartAddress = Convert.ToUInt32(row.Cells[ImageDownloadTableColumnIndexStartAddress].Value.ToString(), 16);
                         }
                         catch
                         {
-                            if (row.Cells[(int)ImageToolDownloadGridIndex.StartAddress].Value == null ||
-                                String.IsNullOrEmpty(row.Cells[(int)ImageToolDownloadGridIndex.StartAddress].Value.ToString()))
+                            if (row.Cells[ImageDownloadTableColumnIndexStartAddress].Value == null ||
+                                String.IsNullOrEmpty(row.Cells[ImageDownloadTableColumnIndexStartAddress].Value.ToString()))
                             {
                                 HandleAlarm(
                                     AlarmLevel.Error,
@@ -240,7 +240,7 @@ namespace ImageTool
                                 HandleAlarm(
                                     AlarmLevel.Error,
                                     "Invalid start address {0} for {1}",
-                                    row.Cells[(int)ImageToolDownloadGridIndex.StartAddress].Value.ToString(),
+                                    row.Cells[ImageDownloadTableColumnIndexStartAddress].Value.ToString(),
                                     imageInfo.ImageName);
                             }
                             return ok;
@@ -248,12 +248,12 @@ namespace ImageTool
 
                         try
                         {
-                            imageInfo.EndAddress = Convert.ToUInt32(row.Cells[(int)ImageToolDownloadGridIndex.EndAddress].Value.ToString(), 16);
+                            imageInfo.EndAddress = Convert.ToUInt32(row.Cells[ImageDownloadTableColumnIndexEndAddress].Value.ToString(), 16);
                         }
                         catch
                         {
-                            if (row.Cells[(int)ImageToolDownloadGridIndex.EndAddress].Value == null ||
-                                String.IsNullOrEmpty(row.Cells[(int)ImageToolDownloadGridIndex.EndAddress].Value.ToString()))
+                            if (row.Cells[ImageDownloadTableColumnIndexEndAddress].Value == null ||
+                                String.IsNullOrEmpty(row.Cells[ImageDownloadTableColumnIndexEndAddress].Value.ToString()))
                             {
                                 HandleAlarm(
                                     AlarmLevel.Error,
@@ -265,7 +265,7 @@ namespace ImageTool
                                 HandleAlarm(
                                     AlarmLevel.Error,
                                     "Invalid end address {0} for {1}",
-                                    row.Cells[(int)ImageToolDownloadGridIndex.EndAddress].Value.ToString(),
+                                    row.Cells[ImageDownloadTableColumnIndexEndAddress].Value.ToString(),
                                     imageInfo.ImageName);
                             }
                             return ok;
@@ -277,10 +277,10 @@ namespace ImageTool
                         }
                         else
                         {
-                            imageInfo.FullErase = (bool)row.Cells[(int)ImageToolDownloadGridIndex.FullErase].Value;
+                            imageInfo.FullErase = (bool)row.Cells[ImageDownloadTableColumnIndexFullErase].Value;
                         }
 
-                        imageInfo.Description = String.Copy(row.Cells[(int)ImageToolDownloadGridIndex.ImageName].ToolTipText);
+                        imageInfo.Description = String.Copy(row.Cells[ImageDownloadTableColumnIndexImageName].ToolTipText);
 
                         images.Add(imageInfo);
                         rtImages.Add(rtImageInfo);
@@ -492,12 +492,12 @@ namespace ImageTool
             {
                 Download_UpdateLog("WARNING: Flash block protection detected!\n");
 
-                if (flashProtectionProcess == (int)PrivevioFlashProtectionProcess.NONE)
+                if (flashProtectionProcess == RtSettings.FlashProtectionProcessPrompt)
                 {
                     flashProtectionProcess = ConfirmFlashProtectionProcess(protection, isErase);
                 }
 
-                if (flashProtectionProcess == (int)PrivevioFlashProtectionProcess.UNPROTECT_AND_RESTORE)
+                if (flashProtectionProcess == RtSettings.FlashProtectionProcessUnlock)
                 {
                     needUnlock = true;
                     Download_UpdateLog("Remove the flash block protection...\n");
@@ -508,7 +508,7 @@ namespace ImageTool
                         return rc;
                     }
                 }
-                else if (flashProtectionProcess == (int)PrivevioFlashProtectionProcess.ABORT)
+                else if (flashProtectionProcess == RtSettings.FlashProtectionProcessAbort)
                 {
                     Download_UpdateLog("WARNING: Operation aborted for block protection.\n");
                     return -1;
@@ -770,12 +770,12 @@ namespace ImageTool
                     {
                         return -100;
                     }
-                    if ((bool)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.Enable].FormattedValue)
+                    if ((bool)dataGridViewRow.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
                     {
                         rc = Tx_Data(
-                            (string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.ImagePath].FormattedValue,
-                            (string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.StartAddress].FormattedValue,
-                            (string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.ImageName].FormattedValue,
+                            (string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue,
+                            (string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue,
+                            (string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexImageName].FormattedValue,
                             0,
                             0);
                         if (rc < 0)
@@ -787,7 +787,7 @@ namespace ImageTool
                             return -100;
                         }
 
-                        cal_sum += CalculateChecksum((string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.ImagePath].FormattedValue);
+                        cal_sum += CalculateChecksum((string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue);
                     }
                 }
             }
@@ -850,11 +850,11 @@ namespace ImageTool
             uint sum = 0;
             foreach (DataGridViewRow dataGridViewRow in dataGridView1.Rows)
             {
-                if ((bool)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.Enable].FormattedValue)
+                if ((bool)dataGridViewRow.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
                 {
                     sum += mXModem.Checksum(
-                        Convert.ToUInt32((string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.StartAddress].FormattedValue, 16),
-                        (uint)(new FileInfo((string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.ImagePath].FormattedValue).Length),
+                        Convert.ToUInt32((string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue, 16),
+                        (uint)(new FileInfo((string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue).Length),
                         mDeviceProfile.LargeCapacityFlashSupport
                         );
                 }
@@ -876,17 +876,17 @@ namespace ImageTool
 
             foreach (DataGridViewRow dataGridViewRow in dataGridView1.Rows)
             {
-                if ((bool)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.Enable].FormattedValue)
+                if ((bool)dataGridViewRow.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
                 {
-                    bool full_erase = (bool)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.FullErase].FormattedValue;
-                    address = Convert.ToUInt32((string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.StartAddress].FormattedValue, 16);
+                    bool full_erase = (bool)dataGridViewRow.Cells[ImageDownloadTableColumnIndexFullErase].FormattedValue;
+                    address = Convert.ToUInt32((string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue, 16);
                     if (full_erase)
                     {
-                        end_address = Convert.ToUInt32((string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.EndAddress].FormattedValue, 16);
+                        end_address = Convert.ToUInt32((string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexEndAddress].FormattedValue, 16);
                     }
                     else
                     {
-                        end_address = (uint)(((((long)address + new FileInfo((string)dataGridViewRow.Cells[(int)ImageToolDownloadGridIndex.ImagePath].FormattedValue).Length - 1) >> 12) + 1) << 12);
+                        end_address = (uint)(((((long)address + new FileInfo((string)dataGridViewRow.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue).Length - 1) >> 12) + 1) << 12);
                     }
                     if (IsFlashAddr(address))
                     {
@@ -934,7 +934,7 @@ namespace ImageTool
 
             try
             {
-                mIsUsb = HwInfoUtils.CheckSerialPortID(serialPort1.PortName, (int)PrivevioUsbDevID.VID, (int)PrivevioUsbDevID.PID);
+                mIsUsb = HwInfoUtils.CheckSerialPortID(serialPort1.PortName, PrivevioUsbVid, PrivevioUsbPid);
             }
             catch (Exception ex)
             {

@@ -15,11 +15,11 @@ namespace ImageTool
             bool verified = true;
             foreach (DataGridViewRow row in dataGridView1.Rows)
             {
-                if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                if ((bool)row.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
                 {
-                    string path = (string)row.Cells[(int)GridSelection.ImagePath].FormattedValue;
-                    string saddr = (string)row.Cells[(int)GridSelection.ImageStart].FormattedValue;
-                    string eaddr = (string)row.Cells[(int)GridSelection.ImageEnd].FormattedValue;
+                    string path = (string)row.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue;
+                    string saddr = (string)row.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue;
+                    string eaddr = (string)row.Cells[ImageDownloadTableColumnIndexEndAddress].FormattedValue;
 
                     if (!System.IO.File.Exists(path))
                     {
@@ -145,9 +145,9 @@ namespace ImageTool
                 }
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
-                    if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                    if ((bool)row.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
                     {
-                        if (!System.IO.File.Exists((string)row.Cells[(int)GridSelection.ImagePath].FormattedValue) || (string)row.Cells[(int)GridSelection.ImageStart].FormattedValue == "")
+                        if (!System.IO.File.Exists((string)row.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue) || (string)row.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue == "")
                         {
                             HandleAlarm(AlarmLevel.Error, "Image{0} file doesn't exist or you have not input the address!", (row.Index + 1));
                             return;
@@ -208,6 +208,27 @@ namespace ImageTool
                     Download_UpdateLog("ERROR: Images download fail!\n");
                     HandleAlarm(AlarmLevel.Warning, "Images download fail");
                 }
+            }
+
+            close_Serial_Port();
+            buttons_cmd(true, true);
+            button_Download.Text = "Download";
+        }
+
+        private void UBurnWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            int ret = (int)e.Result;
+            mStopwatch.Stop();
+            timer_UpdateTime.Stop();
+            UpdatePassTime();
+            mStopwatch.Reset();
+            if (ret == UErrno.SYS_CANCEL)
+            {
+                Download_UpdateLog("WARN: Images download aborted!\n");
+            }
+            else if (ret != UErrno.OK)
+            {
+                Download_UpdateLog(String.Format("ERROR: Images download fail, {0}!\n", UErrno.GetErrorText(ret)));
             }
 
             close_Serial_Port();
@@ -293,39 +314,39 @@ namespace ImageTool
             int ret = 0;
 
             if (worker.CancellationPending)
-                return UErrno.ABORTED;
+                return UErrno.SYS_CANCEL;
 
             /* Select USB interface */
             ret = Uburn_Activate();
-            if (ret != UErrno.SUCCESS)
+            if (ret != UErrno.OK)
                 return ret;
 
             if (worker.CancellationPending)
-                return UErrno.ABORTED;
+                return UErrno.SYS_CANCEL;
 
             /* Handshake */
             ret = Uburn_Handshake();
-            if (ret != UErrno.SUCCESS)
+            if (ret != UErrno.OK)
                 return ret;
 
             if (worker.CancellationPending)
-                return UErrno.ABORTED;
+                return UErrno.SYS_CANCEL;
 
             /* Download flashloader */
             ret = Uburn_DownloadFloader();
-            if (ret != UErrno.SUCCESS)
+            if (ret != UErrno.OK)
                 return ret;
 
             if (worker.CancellationPending)
-                return UErrno.ABORTED;
+                return UErrno.SYS_CANCEL;
 
             /* Select USB interface */
             ret = Uburn_Activate();
-            if (ret != UErrno.SUCCESS)
+            if (ret != UErrno.OK)
                 return ret;
 
             if (worker.CancellationPending)
-                return UErrno.ABORTED;
+                return UErrno.SYS_CANCEL;
 
             ret = Uburn_QueryDeviceInfo();
             
@@ -393,7 +414,7 @@ namespace ImageTool
 
         public int Download_XmReadNorStatusRegister(ref byte status, byte cmd, byte len)
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
             if (mXModem.ReadStatusRegister(ref status, cmd, len) == 0)
             {
                 ret = 1;
@@ -403,7 +424,7 @@ namespace ImageTool
 
         public int Download_XmWriteNorStatusRegister(byte cmd, byte len, byte[] status)
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
             if (mXModem.WriteStatusRegister(cmd, len, status) == 0)
             {
                 ret = 1;
@@ -456,7 +477,7 @@ namespace ImageTool
         private int Uburn_QueryDeviceInfo()
         {
             int ret = mUBurn.Query(ref mDeviceInfo, mRtSettings.ProgramConfig);
-            if (ret != UErrno.SUCCESS)
+            if (ret != UErrno.OK)
             {
                 HandleAlarm(AlarmLevel.Error, "Fail to query device info: {0}.", UErrno.GetErrorText(ret));
                 return ret;
@@ -505,7 +526,7 @@ namespace ImageTool
                 string format = String.Format("Flash type mis-match:\n* Device: {0}\n* Device Profile: {1}\n", mDeviceInfo.BootMediaType.ToString(), mDeviceProfile.Flash.ToString());
                 HandleAlarm(AlarmLevel.Error, "{0}Please select a proper device profile for the attached device.", format);
                 Download_UpdateLog("ERROR: " + format);
-                return UErrno.D_PROFILE_DEVICE_MISMATCH;
+                return UErrno.SYS_PARAM;
             }
             
             /* Check NAND host ECC level */
@@ -515,22 +536,22 @@ namespace ImageTool
                 {
                     HandleAlarm(AlarmLevel.Error, "Unsupported NAND flash model, which has no internal ECC and requires {0} bit host ECC.", mDeviceInfo.FlashReqHostEccLevel);
                     Download_UpdateLog("ERROR: Unsupported NAND flash model!\n");
-                    return UErrno.D_PROFILE_DEVICE_MISMATCH;
+                    return UErrno.SYS_PARAM;
                 }
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
-                    if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                    if ((bool)row.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
                     {
-                        if (row.Cells[(int)GridSelection.ImageSelected].FormattedValue != null)
+                        if (row.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue != null)
                         {
-                            string name = Convert.ToString(row.Cells[(int)GridSelection.ImageName].FormattedValue);
-                            UInt32 saddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageStart].FormattedValue, 16);
-                            UInt32 eaddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageEnd].FormattedValue, 16);
+                            string name = Convert.ToString(row.Cells[ImageDownloadTableColumnIndexImageName].FormattedValue);
+                            UInt32 saddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue, 16);
+                            UInt32 eaddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexEndAddress].FormattedValue, 16);
                             if (((saddr % mDeviceInfo.FlashBlockSize) != 0) || ((eaddr % mDeviceInfo.FlashBlockSize) != 0))
                             {
                                 HandleAlarm(AlarmLevel.Error, "{0} address range 0x{1:X8}-0x{2:X8} not aligned to NAND block size 0x{3:X}.", name, saddr, eaddr, mDeviceInfo.FlashBlockSize);
                                 Download_UpdateLog(String.Format("ERROR: {0} address range not aligned\n", name));
-                                return UErrno.D_PROFILE_DEVICE_MISMATCH;
+                                return UErrno.SYS_PARAM;
                             }
                         }
                     }
@@ -556,7 +577,7 @@ namespace ImageTool
                     blkprot = 0x78;
                 }
                 ret = mUBurn.NAND_ReadStatusRegister(0xf, 0xa0, out protection);
-                if ((ret == UErrno.SUCCESS) && ((protection & blkprot) != 0))
+                if ((ret == UErrno.OK) && ((protection & blkprot) != 0))
                 {
                     isLocked = true;
                 }
@@ -566,7 +587,7 @@ namespace ImageTool
                 byte[] rdr = new byte[2];
                 byte blkprot = 0x3C;
                 ret = mUBurn.NOR_ReadStatusRegister(ref rdr, 5, 1);
-                if (ret == UErrno.SUCCESS)
+                if (ret == UErrno.OK)
                 {
                     protection = rdr[0];
                     if ((protection & blkprot) != 0)
@@ -589,7 +610,7 @@ namespace ImageTool
             protection = 0;
            
             ret = UBurn_CheckFlashLock(out locked, out protection);
-            if (ret != UErrno.SUCCESS)
+            if (ret != UErrno.OK)
             {
                 Download_UpdateLog(String.Format("ERROR: Flash protection check fail({0})!\n", ret));
                 return ret;
@@ -599,26 +620,26 @@ namespace ImageTool
             {
                 Download_UpdateLog("WARNING: Flash block protection detected!\n");
 
-                if (processSwitch == DeviceProperty.FLASH_PROTECTION_PROCESS_ASK)
+                if (processSwitch == RtSettings.FlashProtectionProcessPrompt)
                 {
                     processSwitch = ConfirmFlashProtectionProcess(protection, isErase);
                 }
 
-                if (processSwitch == DeviceProperty.FLASH_PROTECTION_PROCESS_REMOVE)
+                if (processSwitch == RtSettings.FlashProtectionProcessUnlock)
                 {
                     needUnlock = true;
                     Download_UpdateLog("Remove the flash block protection...\n");
                     ret = UBurn_UnlockFlash();
-                    if (ret != UErrno.SUCCESS)
+                    if (ret != UErrno.OK)
                     {
                         Download_UpdateLog("ERROR: Fail to remove the flash block protection!\n");
                         return ret;
                     }
                 }
-                else if (processSwitch == DeviceProperty.FLASH_PROTECTION_PROCESS_ABORT)
+                else if (processSwitch == RtSettings.FlashProtectionProcessAbort)
                 {
                     Download_UpdateLog("WARNING: Operation aborted for block protection.\n");
-                    return UErrno.ABORTED;
+                    return UErrno.SYS_CANCEL;
                 }
                 else
                 {
@@ -626,7 +647,7 @@ namespace ImageTool
                 }
             }
 
-            return UErrno.SUCCESS;
+            return UErrno.OK;
 
         }
 
@@ -681,7 +702,7 @@ namespace ImageTool
 
         private int ConfirmFlashProtectionProcess(byte protection, bool isErase)
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
             if (this.InvokeRequired)
             {
                 ret = (int)this.Invoke(new ConfirmFlashProtectionDelegate(HandleConfirmFlashProtectionProcess), new object[] { protection, isErase });
@@ -696,13 +717,13 @@ namespace ImageTool
         private void UBurnWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             int ret;
-            int ret2 = UErrno.SUCCESS;
+            int ret2 = UErrno.OK;
 
             try
             {
                 /* Select USB interface */
                 ret = Uburn_Activate();
-                if (ret != UErrno.SUCCESS)
+                if (ret != UErrno.OK)
                 {
                     e.Result = ret;
                     return;
@@ -714,13 +735,13 @@ namespace ImageTool
                 
                 if (mUBurnWorker.CancellationPending)
                 {
-                    e.Result = UErrno.ABORTED;
+                    e.Result = UErrno.SYS_CANCEL;
                     return;
                 }
 
                 /* Handshake */
                 ret = Uburn_Handshake();
-                if (ret != UErrno.SUCCESS)
+                if (ret != UErrno.OK)
                 {
                     Download_UpdateLog("ERROR: Handshake fail!\n");
                     e.Result = ret;
@@ -729,7 +750,7 @@ namespace ImageTool
 
                 /* Download flashloader */
                 ret = Uburn_DownloadFloader();
-                if (ret != UErrno.SUCCESS)
+                if (ret != UErrno.OK)
                 {
                     e.Result = ret;
                     Download_UpdateLog("ERROR: Flashloader download fail!\n");
@@ -738,13 +759,13 @@ namespace ImageTool
                 
                 if (mUBurnWorker.CancellationPending)
                 {
-                    e.Result = UErrno.ABORTED;
+                    e.Result = UErrno.SYS_CANCEL;
                     return;
                 }
 
                 /* Select USB interface */
                 ret = Uburn_Activate();
-                if (ret != UErrno.SUCCESS)
+                if (ret != UErrno.OK)
                 {
                     e.Result = ret;
                     Download_UpdateLog("ERROR: Flashloader boot fail!\n");
@@ -753,13 +774,13 @@ namespace ImageTool
                 
                 if (mUBurnWorker.CancellationPending)
                 {
-                    e.Result = UErrno.ABORTED;
+                    e.Result = UErrno.SYS_CANCEL;
                     return;
                 }
 
                 /* Get basic device info */
                 ret = Uburn_QueryDeviceInfo();
-                if (ret != UErrno.SUCCESS)
+                if (ret != UErrno.OK)
                 {
                     e.Result = ret;
                     Download_UpdateLog("ERROR: Device query fail!\n");
@@ -768,14 +789,14 @@ namespace ImageTool
                 
                 if (mUBurnWorker.CancellationPending)
                 {
-                    e.Result = UErrno.ABORTED;
+                    e.Result = UErrno.SYS_CANCEL;
                     return;
                 }
 
                 byte protection;
                 bool needUnlock;
                 ret = UBurn_CheckAndProcessFlashLock(false, out needUnlock, out protection);
-                if (ret != UErrno.SUCCESS)
+                if (ret != UErrno.OK)
                 {
                     e.Result = ret;
                     return;
@@ -789,25 +810,25 @@ namespace ImageTool
                 {
                     Download_UpdateLog("Restore the flash block protection...\n");
                     ret2 = UBurn_LockFlash(protection);
-                    if (ret2 != UErrno.SUCCESS)
+                    if (ret2 != UErrno.OK)
                     {
                         Download_UpdateLog(String.Format("ERROR: Fail to restore the flash block protection ({0})!\n", ret2));
                     }
                 }
 
-                if (ret != UErrno.SUCCESS)
+                if (ret != UErrno.OK)
                 {                   
                     e.Result = ret;
                     return;
                 }
 
-                if (ret2 != UErrno.SUCCESS)
+                if (ret2 != UErrno.OK)
                 {
                     e.Result = ret2;
                     return;
                 }
 
-                e.Result = UErrno.SUCCESS;
+                e.Result = UErrno.OK;
 
                 if (mUBurnWorker.CancellationPending)
                     return;
@@ -816,7 +837,7 @@ namespace ImageTool
                 if (toolStripMenuItem_ResetAfterDownload.Checked)
                 {
                     ret = mUBurn.NextOperation(1, 0);
-                    if (ret != UErrno.SUCCESS)
+                    if (ret != UErrno.OK)
                     {
                         Download_UpdateLog("WARNING: Device reset fail!\n");
                     }
@@ -825,7 +846,7 @@ namespace ImageTool
             }
             catch (Exception ex)
             {
-                e.Result = UErrno.INTERNAL_EXCEPTION;
+                e.Result = UErrno.SYS_UNKNOWN;
                 Console.WriteLine("USB download exception: " + ex.Message);
             }
 
@@ -833,7 +854,7 @@ namespace ImageTool
 
         private int UBurn_TxFloaderData(string imagePath, UInt32 imageAddr)
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
             byte[] buf = new byte[2048];
             long TXsum = 0;
             long totoalLen;
@@ -848,7 +869,7 @@ namespace ImageTool
                 while (rlen > 0)
                 {
                     ret = mUBurn.Transfer(buf, 0, rlen, 2048, addr, true);
-                    if (ret != UErrno.SUCCESS)
+                    if (ret != UErrno.OK)
                     {
                         break;
                     }
@@ -866,7 +887,7 @@ namespace ImageTool
                 syncStream.Close();
             }
 
-            if (ret == UErrno.SUCCESS)
+            if (ret == UErrno.OK)
             {
                 Console.WriteLine("Floader TX done: image length = {0} TX size = {1}", totoalLen, TXsum);
             }
@@ -885,7 +906,7 @@ namespace ImageTool
 
         private int UBurn_TxImageData(string imageName, string imagePath, UInt32 startAddr, UInt32 endAddr)
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
             byte[] buf = new byte[4096];
             int tlen = (int)mDeviceInfo.FlashPageSize;
             long TXsum = 0;
@@ -914,12 +935,12 @@ namespace ImageTool
                         if (addr >= endAddr)
                         {
                             Console.WriteLine("Image TX fail: overrange addr = 0x{0:X} end addr = 0x{1:X}", addr, endAddr);
-                            ret = UErrno.IMG_TOO_LARGE;
+                            ret = UErrno.SYS_OVERRANGE;
                             break;
                         }
 
                         ret = mUBurn.Transfer(buf, 0, rlen, tlen, addr, false);
-                        if (ret == UErrno.SUCCESS)
+                        if (ret == UErrno.OK)
                         {
                             alignedAddr = UBurn_GetBlockAlignedNandAddress(addr);
                             addr += mDeviceInfo.FlashPageSize;
@@ -939,7 +960,7 @@ namespace ImageTool
                             }
                             rlen = syncStream.Read(buf, 0, tlen);
                         }
-                        else if ((ret == UErrno.NAND_PROG_FAIL) || (ret == UErrno.NAND_WR_FAIL))
+                        else if ((ret == UErrno.DEV_NAND_WORN_BLOCK) || (ret == UErrno.DEV_NAND_BAD_BLOCK))
                         {
                             /* Handle program page error, rollback to last page */
                             Console.WriteLine("STX rollback from ADDR=0x{0:X8} txSum={1:X}", addr, TXsum);
@@ -967,7 +988,7 @@ namespace ImageTool
                     while (rlen > 0)
                     {
                         ret = mUBurn.Transfer(buf, 0, rlen, tlen, addr, false);
-                        if (ret != UErrno.SUCCESS)
+                        if (ret != UErrno.OK)
                         {
                             Console.WriteLine("Image TX error: addr = {0:X8} TX size = {1:X}", addr, TXsum);
                             break;
@@ -987,7 +1008,7 @@ namespace ImageTool
                     }
                 }
 
-                if (ret == UErrno.SUCCESS)
+                if (ret == UErrno.OK)
                 {
                     Download_UpdateLog(imageName + " download done.\n");
                 }
@@ -1004,14 +1025,14 @@ namespace ImageTool
 
         private int Uburn_Handshake()
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
             ret = mUBurn.Handshake();
             switch (ret)
             {
-                case UErrno.SUCCESS:
+                case UErrno.OK:
                     /* Handshake successful */
                     break;
-                case UErrno.D_HANDSHAKE_TMO:
+                case UErrno.SYS_TIMEOUT:
                     /* Handshake timed out, may be it is beyond boot period */
                     break;
                 default:
@@ -1023,14 +1044,14 @@ namespace ImageTool
 
         private int Uburn_DownloadFloader()
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
 
             mUBurn.Reset();
 
             Console.WriteLine("Download flashloader");
 
             ret = UBurn_TxFloaderData(mDeviceProfile.Floader, mDeviceProfile.FloaderAddress);
-            if (ret == UErrno.SUCCESS)
+            if (ret == UErrno.OK)
             {
                 ret = mUBurn.EndTransfer();
             }
@@ -1040,11 +1061,11 @@ namespace ImageTool
 
         private int UBurn_DownloadImage()
         {
-            int ret = UErrno.SUCCESS;
+            int ret = UErrno.OK;
             int numImages = 0;
             bool isEraseFlash = false;
 
-            if ((mRtSettings.ProgramConfig & UBurn.PROG_CONF_EMBBED_ERASE_MASK) == 0)
+            if ((mRtSettings.ProgramConfig & UBurn.CFG_FLASH_ERASE_STRATEGY_MASK) == 0)
             {
                 /* No embbed erase support, do erase operation in the loader */
                 isEraseFlash = true;
@@ -1053,12 +1074,12 @@ namespace ImageTool
             mUBurn.Reset();
 
             if (mUBurnWorker.CancellationPending)
-                return UErrno.ABORTED;
+                return UErrno.SYS_CANCEL;
                 
             if (isEraseFlash)
             {
                 ret = UBurn_EraseFlash();
-                if (ret != UErrno.SUCCESS && ret != UErrno.ABORTED)
+                if (ret != UErrno.OK && ret != UErrno.SYS_CANCEL)
                 {
                     Download_UpdateLog(String.Format("ERROR: Erase flash fail, {0}!\n", UErrno.GetErrorText(ret)));
                     return ret;
@@ -1066,33 +1087,33 @@ namespace ImageTool
             }
 
             if (mUBurnWorker.CancellationPending)
-                return UErrno.ABORTED;
+                return UErrno.SYS_CANCEL;
 
             /* Transfer each image */
             foreach (DataGridViewRow row in dataGridView1.Rows)
             {
                 if (mUBurnWorker.CancellationPending)
-                    return UErrno.ABORTED;
+                    return UErrno.SYS_CANCEL;
 
-                if ((bool)row.Cells[(int)GridSelection.ImageSelected].FormattedValue)
+                if ((bool)row.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
                 {
-                    UInt32 startAddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageStart].FormattedValue, 16);
-                    UInt32 endAddr = Convert.ToUInt32((string)row.Cells[(int)GridSelection.ImageEnd].FormattedValue, 16);
-                    string imagePath = (string)row.Cells[(int)GridSelection.ImagePath].FormattedValue;
-                    string imageName = (string)row.Cells[(int)GridSelection.ImageName].FormattedValue;
+                    UInt32 startAddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue, 16);
+                    UInt32 endAddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexEndAddress].FormattedValue, 16);
+                    string imagePath = (string)row.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue;
+                    string imageName = (string)row.Cells[ImageDownloadTableColumnIndexImageName].FormattedValue;
 
                     numImages ++;
 
                     ret = UBurn_TxImageData(imageName, imagePath, startAddr, endAddr);
 
-                    if (ret != UErrno.SUCCESS)
+                    if (ret != UErrno.OK)
                         break;
 
                     if (mUBurnWorker.CancellationPending)
-                        return UErrno.ABORTED;
+                        return UErrno.SYS_CANCEL;
 
                     ret = UBurn_Checksum(startAddr, endAddr, imagePath);
-                    if (ret != UErrno.SUCCESS)
+                    if (ret != UErrno.OK)
                     {
                         Download_UpdateLog(String.Format("ERROR: {0} checksum fail, {1}!\n", imageName, UErrno.GetErrorText(ret)));
                         break;
@@ -1105,9 +1126,84 @@ namespace ImageTool
             {
                 Download_UpdateLog("No images selected!\n");
             }
-            else if ((ret == UErrno.SUCCESS) && (numImages > 0))
+            else if ((ret == UErrno.OK) && (numImages > 0))
             {
                 Download_UpdateLog("All images download done.\n");
+            }
+
+            return ret;
+        }
+
+        /* Erase each enabled image's range before the transfer, as EraseFlashFromXmodem does for UART */
+        private int UBurn_EraseFlash()
+        {
+            int ret = UErrno.OK;
+
+            foreach (DataGridViewRow row in dataGridView1.Rows)
+            {
+                if (mUBurnWorker.CancellationPending)
+                    return UErrno.SYS_CANCEL;
+
+                if ((bool)row.Cells[ImageDownloadTableColumnIndexEnabled].FormattedValue)
+                {
+                    UInt32 startAddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue, 16);
+                    UInt32 endAddr;
+                    if (Uburn_IsNand() || (bool)row.Cells[ImageDownloadTableColumnIndexFullErase].FormattedValue)
+                    {
+                        endAddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexEndAddress].FormattedValue, 16);
+                    }
+                    else
+                    {
+                        long imageLen = new FileInfo((string)row.Cells[ImageDownloadTableColumnIndexImagePath].FormattedValue).Length;
+                        endAddr = (UInt32)(((((long)startAddr + imageLen - 1) >> 12) + 1) << 12);
+                    }
+
+                    if (Uburn_IsNand())
+                    {
+                        Download_UpdateLog(String.Format("NAND erase 0x{0:X8} - 0x{1:X8}, {2}KB.\n", startAddr, endAddr, (endAddr - startAddr) / 1024));
+                        ret = mUBurn.NAND_EraseFlash(startAddr, mUBurn.NAND_GetSizeInPage(endAddr - startAddr), false);
+                    }
+                    else
+                    {
+                        Download_UpdateLog(String.Format("NOR erase 0x{0:X8} - 0x{1:X8}, {2}KB.\n", startAddr, endAddr, (endAddr - startAddr) / 1024));
+                        ret = mUBurn.NOR_EraseFlash(startAddr, (endAddr - startAddr) / 4096);
+                    }
+
+                    if (ret != UErrno.OK)
+                        break;
+                }
+            }
+
+            return ret;
+        }
+
+        /* Compare the device's checksum of the range just written with the image's own */
+        private int UBurn_Checksum(UInt32 startAddr, UInt32 endAddr, string imagePath)
+        {
+            int ret;
+            uint result = 0;
+            uint expected = CalculateChecksum(imagePath);
+            uint size = (uint)new FileInfo(imagePath).Length;
+
+            if (Uburn_IsNand())
+            {
+                /* The device sums whole pages: the last page is padded with 0xFF */
+                uint paddedSize = mUBurn.NAND_GetSizeInPage(size) * mDeviceInfo.FlashPageSize;
+                for (uint i = size; i < paddedSize; i++)
+                {
+                    expected += (uint)0xFF << (int)((i % 4) * 8);
+                }
+                ret = mUBurn.NAND_CalculateChecksum(startAddr, endAddr, size, out result);
+            }
+            else
+            {
+                ret = mUBurn.NOR_CalculateChecksum(ref result, startAddr, size);
+            }
+
+            if (ret == UErrno.OK && result != expected)
+            {
+                Console.WriteLine("Checksum mismatch: device 0x{0:X8} image 0x{1:X8}", result, expected);
+                ret = UErrno.SYS_CHK;
             }
 
             return ret;

@@ -337,6 +337,16 @@ namespace ImageTool
 
         #endregion
 
+        private enum EncryptMode
+        {
+            RDP,
+            RSIP
+        }
+
+        private delegate void HandleUpdateSerialPortComboBoxDelegate();
+
+        private delegate int ConfirmFlashProtectionDelegate(byte protection, bool isErase);
+
         [DllImport("Kernel32.dll", EntryPoint = "SetCommMask", CharSet = CharSet.Auto, SetLastError = true)]
         private static extern bool SetCommMask(SafeFileHandle hFile, int dwEvtMask);
 
@@ -373,6 +383,137 @@ namespace ImageTool
             }
         }
 
+        #endregion
+
+        #region Menu and grid handlers
+        private void toolStripMenuItem_Open_Click(object sender, EventArgs e)
+        {
+            this.HandleOpenDeviceProfile();
+        }
+
+        private void toolStripMenuItem_Save_Click(object sender, EventArgs e)
+        {
+            bool deviceProfileChanged;
+            bool rtSettingsChanged;
+
+            if (!this.CheckDeviceProfile())
+            {
+                return;
+            }
+
+            this.dataGridView1.EndEdit();
+            if (this.RebuildDeviceProfileAndRtSettings(out deviceProfileChanged, out rtSettingsChanged))
+            {
+                if (this.SaveDeviceProfile(mRtSettings.Profile))
+                {
+                    this.Download_UpdateLog(string.Format("Device profile {0} saved.\n", mRtSettings.Profile));
+                }
+                this.SaveRtSettings();
+            }
+        }
+
+        private void toolStripMenuItem_SaveAs_Click(object sender, EventArgs e)
+        {
+            bool deviceProfileChanged;
+            bool rtSettingsChanged;
+
+            if (!this.CheckDeviceProfile())
+            {
+                return;
+            }
+
+            this.dataGridView1.EndEdit();
+            if (!this.RebuildDeviceProfileAndRtSettings(out deviceProfileChanged, out rtSettingsChanged))
+            {
+                return;
+            }
+
+            if (!string.IsNullOrEmpty(mRtSettings.Profile))
+            {
+                this.saveFileDialog1.InitialDirectory = Path.GetDirectoryName(Path.GetFullPath(mRtSettings.Profile));
+                this.saveFileDialog1.FileName = Path.GetFileName(mRtSettings.Profile);
+            }
+
+            if (this.saveFileDialog1.ShowDialog(this) == DialogResult.OK)
+            {
+                string path = this.saveFileDialog1.FileName;
+                if (this.SaveDeviceProfile(path))
+                {
+                    mRtSettings.Profile = path;
+                    this.SaveRtSettings();
+                    this.Download_UpdateLog(string.Format("Device profile {0} saved.\n", path));
+                }
+            }
+        }
+
+        private void dataGridView1_CellContentClick(object sender, DataGridViewCellEventArgs e)
+        {
+            if (e.RowIndex < 0 || e.ColumnIndex != ImageDownloadTableColumnIndexBrowse)
+            {
+                return;
+            }
+
+            if (this.openFileDialog1.ShowDialog(this) == DialogResult.OK)
+            {
+                DataGridViewCell cell = this.dataGridView1.Rows[e.RowIndex].Cells[ImageDownloadTableColumnIndexImagePath];
+                cell.Value = this.openFileDialog1.FileName;
+                cell.ToolTipText = this.openFileDialog1.FileName;
+            }
+        }
+
+        private void norFlashStatusRegisterAccessToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            using (NorFlashRegisterAccessForm form = new NorFlashRegisterAccessForm(this))
+            {
+                form.ShowDialog(this);
+            }
+        }
+
+        private void nandFlashStatusRegisterAccessToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            using (NandFlashRegisterAccessForm form = new NandFlashRegisterAccessForm(this))
+            {
+                form.ShowDialog(this);
+            }
+        }
+
+        private void nandFlashBadBlockManagementToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            using (NandBbmForm form = new NandBbmForm(this))
+            {
+                form.ShowDialog(this);
+            }
+        }
+
+        private void toolStripMenuItem_ResetAfterDownload_Click(object sender, EventArgs e)
+        {
+            mRtSettings.BootConfig = (int)(this.toolStripMenuItem_ResetAfterDownload.Checked ? PrivevioBootCfg.BOOT : PrivevioBootCfg.DEFAULT);
+        }
+
+        private void rememberFlashProtectionProcessForDownloadToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!this.rememberFlashProtectionProcessForDownloadToolStripMenuItem.Checked)
+            {
+                mRtSettings.FlashProtectionProcessForDownload = RtSettings.FlashProtectionProcessPrompt;
+            }
+        }
+
+        private void rememberFlashProtectionProcessForEraseToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            if (!this.rememberFlashProtectionProcessForEraseToolStripMenuItem.Checked)
+            {
+                mRtSettings.FlashProtectionProcessForErase = RtSettings.FlashProtectionProcessPrompt;
+            }
+        }
+
+        private void ImageTool_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (this.tabPage_Encrypt.Parent != null)
+            {
+                this.SavetoEncryptIniFile();
+            }
+            this.SaveRtSettings();
+        }
         #endregion
 
         #region Methods

@@ -89,7 +89,7 @@ namespace ImageTool
                 }
 
                 ret = mDownloadInterface.Download_UsbPrepare(backgroundWorker_NandOpStatusReg);
-                if (ret != UErrno.E_OK)
+                if (ret != UErrno.OK)
                 {
                     e.Result = ret;
                     return;
@@ -142,7 +142,7 @@ namespace ImageTool
 
             UpdateNandButtonStatus(true);
 
-            if (result == UErrno.E_OK)
+            if (result == UErrno.OK)
             {
                 log = "NAND flash register access done\n";
             }
@@ -184,7 +184,7 @@ namespace ImageTool
             byte cmd = 0x0F;
             byte addr = 0xC0;
             UDeviceInfo device_info = mDownloadInterface.Download_UsbGetDeviceInfo();
-            int ret = UErrno.E_OK;
+            int ret = UErrno.OK;
 
             if (comboBox_NandRxStsRegCmd.SelectedIndex == 1)  // READ_INTERNAL_ECC
             {
@@ -240,11 +240,11 @@ namespace ImageTool
                 }
             }
 
-            if (ret == UErrno.E_OK)
+            if (ret == UErrno.OK)
             {
                 byte val;
                 ret = mDownloadInterface.Download_UsbReadNandStatusRegister(cmd, addr, out val);
-                if (ret == UErrno.E_OK)
+                if (ret == UErrno.OK)
                 {
                     label_NandRxStsRegVal.Text = String.Format("0x{0:X2}", val);
                 }
@@ -269,7 +269,7 @@ namespace ImageTool
             byte cmd = 0x1F;  //SET_FEATURES
             byte addr = 0xFF;
             UDeviceInfo device_info = mDownloadInterface.Download_UsbGetDeviceInfo();
-            int ret = UErrno.E_OK;
+            int ret = UErrno.OK;
 
             switch (comboBox_NandTxStsRegAddr.SelectedIndex)
             {
@@ -296,7 +296,7 @@ namespace ImageTool
                     break;
             }
 
-            if (ret == UErrno.E_OK)
+            if (ret == UErrno.OK)
             {
                 byte val = 0;
                 try
@@ -307,10 +307,10 @@ namespace ImageTool
                     ret = 259;
                 }
                 
-                if (ret == UErrno.E_OK)
+                if (ret == UErrno.OK)
                 {
                     ret = mDownloadInterface.Download_UsbWriteNandStatusRegister(cmd, addr, val);
-                    if (ret == UErrno.E_OK)
+                    if (ret == UErrno.OK)
                     {
                         AlarmUtils.HandleAlarm(this, AlarmLevel.Info, "Succeed to write flash register.");
                     }

@@ -303,7 +303,7 @@ namespace ImageTool
                         return;
                     }
 
-                    if (this.mDownloadInterface.Download_UsbGetDeviceInfo().BootMediaType != BootMediaType.SPINOR)
+                    if (this.mDownloadInterface.Download_UsbGetDeviceInfo().BootMediaType != PrivevioFlashType.NOR)
                     {
                         e.Result = 259;
                         AlarmUtils.HandleAlarm(this, AlarmLevel.Warning, "Flash type not match, it is actually NAND flash on device!");

@@ -1,0 +1,9 @@
+namespace ImageTool
+{
+    public interface AlarmInterface
+    {
+        void HandleAlarm(AlarmLevel level, string text);
+
+        void HandleAlarm(AlarmLevel level, string format, params object[] objects);
+    }
+}

@@ -1,0 +1,9 @@
+namespace ImageTool
+{
+    public enum AlarmLevel
+    {
+        Info,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+namespace ImageTool
+{
+    public enum PrivevioBootCfg
+    {
+        DEFAULT = 0,
+        BOOT = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace ImageTool
+{
+    public enum PrivevioFlashType
+    {
+        NOR = 0,
+        NAND = 1
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace ImageTool
+{
+    public class SystemDataMapForm : Form
+    {
+    }
+}
