@@ -6,6 +6,13 @@ namespace ImageTool
     {
         public static void HandleAlarm(IWin32Window owner, AlarmLevel level, string text)
         {
+            Control control = owner as Control;
+            if (control != null && control.InvokeRequired)
+            {
+                control.Invoke(new MethodInvoker(() => HandleAlarm(owner, level, text)));
+                return;
+            }
+
             MessageBoxIcon icon = MessageBoxIcon.Information;
             if (level == AlarmLevel.Warning)
             {

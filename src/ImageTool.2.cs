@@ -197,8 +197,8 @@ namespace ImageTool
                         )
                     {
                         rtImageInfo.Enabled = (bool)row.Cells[ImageDownloadTableColumnIndexEnabled].Value;
-                        if (row.Cells[ImageDownloadTableColumnIndexImageName].Value == null ||
-                            String.IsNullOrEmpty(row.Cells[ImageDownloadTableColumnIndexImageName].Value.ToString()))
+                        if (row.Cells[ImageDownloadTableColumnIndexImagePath].Value == null ||
+                            String.IsNullOrEmpty(row.Cells[ImageDownloadTableColumnIndexImagePath].Value.ToString()))
                         {
                             rtImageInfo.ImagePath = null;
                         }

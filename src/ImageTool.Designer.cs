@@ -434,6 +434,7 @@ namespace ImageTool
             this.button_Read.TabIndex = 14;
             this.button_Read.Text = "Read";
             this.button_Read.UseVisualStyleBackColor = true;
+            this.button_Read.Visible = false;
             this.button_Read.Click += new System.EventHandler(this.button_Read_Click);
             // 
             // richTextBox1
