@@ -335,7 +335,7 @@ namespace ImageTool
                 if (!isFloader)
                 {
                     Download_UpdateLog(image_name + " download...\n");
-                    label4.Text = image_name + ":";
+                    UpdateProgressLabel(image_name + ":");
                 }
                 {
                     if (offset != 0)
@@ -358,7 +358,7 @@ namespace ImageTool
                         txSum += length;
                         if (!isFloader)
                         {
-                            progressBar1.Value = (int)(100 * txSum / fileSize);
+                            UpdateProgress((int)(100 * txSum / fileSize));
                         }
                         if (txSum >= size)
                         {
@@ -568,7 +568,7 @@ namespace ImageTool
                 }
 
                 // wait for handshake C
-                progressBar1.Value = 0;
+                UpdateProgress(0);
                 Download_UpdateLog("Uart download server has started...\n");
                 switch_baudrate_to(mDeviceProfile.FloaderBaudrate);
 

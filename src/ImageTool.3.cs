@@ -303,8 +303,34 @@ namespace ImageTool
 
         }
 
+        // Workers show their progress too: the controls are written on their own thread, which Mono's X11 driver needs.
+        private void UpdateProgress(int value)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<int>(UpdateProgress), value);
+                return;
+            }
+            progressBar1.Value = value;
+        }
+
+        private void UpdateProgressLabel(string text)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string>(UpdateProgressLabel), text);
+                return;
+            }
+            label4.Text = text;
+        }
+
         public void Download_UpdateLog(string log)
         {
+            if (richTextBox1.InvokeRequired)
+            {
+                richTextBox1.BeginInvoke(new Action<string>(Download_UpdateLog), log);
+                return;
+            }
             richTextBox1.AppendText(log);
         }
 
@@ -730,7 +756,7 @@ namespace ImageTool
                 }
 
                 /* Prepare for the download */
-                progressBar1.Value = 0;
+                UpdateProgress(0);
                 Download_UpdateLog("USB download started...\n");
                 
                 if (mUBurnWorker.CancellationPending)
@@ -916,7 +942,7 @@ namespace ImageTool
             using (Stream syncStream = System.IO.File.Open(imagePath, FileMode.Open, FileAccess.Read))
             {
                 Download_UpdateLog(imageName + " download...\n");
-                label4.Text = imageName + ":";
+                UpdateProgressLabel(imageName + ":");
 
                 imageLen = syncStream.Length;
 
@@ -950,11 +976,11 @@ namespace ImageTool
                             /* Only the programming progress per block for NAND to improve performance */
                             if (nextAlignedAddr > alignedAddr)
                             {
-                                progressBar1.Value = (Int32)((100 * TXsum) / imageLen);
+                                UpdateProgress((Int32)((100 * TXsum) / imageLen));
                             }
                             if (TXsum >= imageLen)
                             {
-                                progressBar1.Value = 100;
+                                UpdateProgress(100);
                                 Console.WriteLine("Image TX done: image length = 0x{0:X} TX size = 0x{1:X}", imageLen, TXsum);
                                 break;
                             }
@@ -997,7 +1023,7 @@ namespace ImageTool
                         addr += (UInt32)rlen;
 
                         TXsum += rlen;
-                        progressBar1.Value = (Int32)((100 * TXsum) / imageLen);
+                        UpdateProgress((Int32)((100 * TXsum) / imageLen));
                         if (TXsum >= imageLen)
                         {
                             Console.WriteLine("Image TX done: image length = 0x{0:X} TX size = 0x{1:X}", imageLen, TXsum);

@@ -20,6 +20,7 @@ namespace ImageTool.Tests
             Control control = null;
             Thread thread = new Thread(() =>
             {
+                Application.ThreadException += (sender, e) => Console.WriteLine("UI thread exception: " + e.Exception);
                 control = new Control();
                 control.CreateControl();
                 IntPtr handle = control.Handle;

@@ -9,6 +9,11 @@ namespace ImageTool.Tests
     {
         private const int Enabled = 0, Name = 1, ImagePath = 2, Browse = 3, Start = 4, End = 5;
 
+        private static void Close(Form form)
+        {
+            Ui.Do(() => form.Close());
+        }
+
         [Fact]
         public void StartsWithoutSettingsAndWritesDefaults()
         {
@@ -134,13 +139,13 @@ namespace ImageTool.Tests
                     Assert.False(Ui.Call(() => window.Get<Button>("button_Read").Visible));
                     window.Open(nor);
                     window.Click("norFlashStatusRegisterAccessToolStripMenuItem");
-                    Ui.Do(() => Ui.WaitForForm<NorFlashRegisterAccessForm>(f => true, "the NOR register form").Close());
+                    Close(Ui.WaitForForm<NorFlashRegisterAccessForm>(f => true, "the NOR register form"));
 
                     window.Open(nand);
                     window.Click("nandFlashStatusRegisterAccessToolStripMenuItem");
-                    Ui.Do(() => Ui.WaitForForm<NandFlashRegisterAccessForm>(f => true, "the NAND register form").Close());
+                    Close(Ui.WaitForForm<NandFlashRegisterAccessForm>(f => true, "the NAND register form"));
                     window.Click("nandFlashBadBlockManagementToolStripMenuItem");
-                    Ui.Do(() => Ui.WaitForForm<NandBbmForm>(f => true, "the bad block form").Close());
+                    Close(Ui.WaitForForm<NandBbmForm>(f => true, "the bad block form"));
 
                     Assert.True(Ui.Call(() => window.Get<ToolStripMenuItem>("rememberFlashProtectionProcessForEraseToolStripMenuItem").Checked));
                     window.Click("rememberFlashProtectionProcessForEraseToolStripMenuItem");
