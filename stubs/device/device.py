@@ -289,6 +289,7 @@ class Port:
         # Closing a COM port drops what it had not read yet; a pty keeps it, so flush it here.
         self.open = False
         self.buf.clear()
+        self.last_io = 0.0                  # a board that waits signals again as soon as it is reopened
         try:
             fd = os.open(self.path, os.O_RDWR | os.O_NOCTTY | os.O_NONBLOCK)
             termios.tcflush(fd, termios.TCIFLUSH)
