@@ -587,12 +587,6 @@ namespace ImageTool
 			int retVal = ErrorCode.CODE_FAIL;
 			byte resp = 0;
 
-			if (len > 0 && (values == null || values.Length < len))
-			{
-				Console.WriteLine("XM_TXSTS cmd={0:X2} len={1} invalid value", cmd, len);
-				return 0;
-			}
-
 			mTxBuffer[0] = XM_TXSTS;
 			mTxBuffer[1] = cmd;
 			mTxBuffer[2] = len;
