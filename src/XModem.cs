@@ -650,10 +650,7 @@ namespace ImageTool
 		 */
 		private int WireTime(int bytes)
 		{
-			int baud = mSerialPort.BaudRate;
-			if (baud <= 0)
-				baud = (mInitBaud > 0) ? mInitBaud : 115200;
-			return (int)((long)bytes * 10 * 1000 / baud) + 1;
+			return (int)((long)bytes * 10 * 1000 / mSerialPort.BaudRate) + 1;
 		}
 
 		/*

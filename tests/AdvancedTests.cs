@@ -34,6 +34,16 @@ namespace ImageTool.Tests
             return Ui.Call(() => Field<Label>(form, label).Text);
         }
 
+        // Writes status register 1 from the form, then reads it back there.
+        public static string WriteAndReadNorRegister1(Window window, NorFlashRegisterAccessForm form, string value)
+        {
+            Ui.Do(() => Field<TextBox>(form, "textBox_TxStsRegVal1").Text = value);
+            Press(form, "button_TxStatus");
+            window.WaitForLog("Write NOR flash register done.");
+            Ui.WaitFor(() => Ui.Call(() => Field<Button>(form, "button_RxStatus").Enabled), "the write to end");
+            return ReadRegister(window, form, "comboBox_RxStsRegCmd", 0, "button_RxStatus", "label_RxStsRegVal");
+        }
+
         [Fact]
         public void NorRegisterReadWriteOverUsb()
         {
@@ -46,11 +56,7 @@ namespace ImageTool.Tests
                     NorFlashRegisterAccessForm form = OpenForm<NorFlashRegisterAccessForm>(window, "norFlashStatusRegisterAccessToolStripMenuItem");
                     Assert.Equal("0x08", ReadRegister(window, form, "comboBox_RxStsRegCmd", 0, "button_RxStatus", "label_RxStsRegVal"));
 
-                    Ui.Do(() => Field<TextBox>(form, "textBox_TxStsRegVal1").Text = "1C");
-                    Press(form, "button_TxStatus");
-                    window.WaitForLog("Write NOR flash register done.");
-                    Ui.WaitFor(() => Ui.Call(() => Field<Button>(form, "button_RxStatus").Enabled), "the write to end");
-                    Assert.Equal("0x1C", ReadRegister(window, form, "comboBox_RxStsRegCmd", 0, "button_RxStatus", "label_RxStsRegVal"));
+                    Assert.Equal("0x1C", WriteAndReadNorRegister1(window, form, "1C"));
                     Ui.Do(() => form.Close());
                 }
             }

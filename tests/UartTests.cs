@@ -48,7 +48,6 @@ namespace ImageTool.Tests
                 string app = folder.Image("app.bin", 500000, 14);
                 using (Window window = UsbTests.Ready(folder, folder.Profile("nor.rdev"), "COM7", null, app))
                 {
-                    window.SetCell(0, 0, false);
                     window.Click("button_Download");
                     window.WaitForLog("app download...");
                     window.Click("button_Download");
@@ -99,11 +98,7 @@ namespace ImageTool.Tests
                     Assert.Matches("^0x[0-9A-F]{2}$", AdvancedTests.ReadRegister(window, form, "comboBox_RxStsRegCmd", 1, "button_RxStatus", "label_RxStsRegVal"));
                     Assert.Matches("^0x[0-9A-F]{2}$", AdvancedTests.ReadRegister(window, form, "comboBox_RxStsRegCmd", 2, "button_RxStatus", "label_RxStsRegVal"));
 
-                    Ui.Do(() => AdvancedTests.Field<TextBox>(form, "textBox_TxStsRegVal1").Text = "18");
-                    AdvancedTests.Press(form, "button_TxStatus");
-                    window.WaitForLog("Write NOR flash register done.");
-                    Ui.WaitFor(() => Ui.Call(() => AdvancedTests.Field<Button>(form, "button_RxStatus").Enabled), "the write to end");
-                    Assert.Equal("0x18", AdvancedTests.ReadRegister(window, form, "comboBox_RxStsRegCmd", 0, "button_RxStatus", "label_RxStsRegVal"));
+                    Assert.Equal("0x18", AdvancedTests.WriteAndReadNorRegister1(window, form, "18"));
                     Ui.Do(() => form.Close());
                 }
             }
@@ -134,7 +129,6 @@ namespace ImageTool.Tests
                 string app = folder.Image("app.bin", 8192, 17);
                 using (Window window = UsbTests.Ready(folder, folder.Profile("nor.rdev"), "COM7", null, app))
                 {
-                    window.SetCell(0, 0, false);
                     UsbTests.Download(window);
 
                     Assert.True((bool)window.Call("Download_OpenSerialPort"));

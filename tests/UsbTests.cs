@@ -11,7 +11,7 @@ namespace ImageTool.Tests
     {
         private const int Enabled = 0, ImagePath = 2, End = 5;
 
-        // Opens the profile, picks the board's port and puts the images in the grid's first rows.
+        // Opens the profile, picks the board's port and puts the images in the grid's first rows; a null image leaves its row off.
         public static Window Ready(WorkFolder folder, string profile, string port, params string[] images)
         {
             Window window = new Window();
@@ -20,7 +20,7 @@ namespace ImageTool.Tests
             for (int row = 0; row < Ui.Call(() => window.Get<DataGridView>("dataGridView1").Rows.Count); row++)
             {
                 window.SetCell(row, ImagePath, row < images.Length ? images[row] : null);
-                window.SetCell(row, Enabled, row < images.Length);
+                window.SetCell(row, Enabled, row < images.Length && images[row] != null);
             }
             return window;
         }
@@ -73,7 +73,6 @@ namespace ImageTool.Tests
                 string profile = folder.Profile("nor.rdev");
                 using (Window window = Ready(folder, profile, "COM7", null, app))
                 {
-                    window.SetCell(0, Enabled, false);
                     window.Click("button_Download");
                     window.WaitForLog("app download...");
                     window.Click("button_Download");
@@ -193,7 +192,6 @@ namespace ImageTool.Tests
                 string app = folder.Image("app.bin", 8192, 9);
                 using (Window window = Ready(folder, folder.Profile(profile), "COM7", null, app))
                 {
-                    window.SetCell(0, Enabled, false);
                     Download(window);
 
                     string read = folder.File(string.Format("0x{0:x}.bin", address));
