@@ -40,6 +40,7 @@ namespace ImageTool
                         {
                             if (String.Equals(comboBox_COM.Items[i].ToString(), mRtSettings.ComPort))
                             {
+                                comboBox_COM.SelectedIndex = i;
                                 serialPort1.PortName = HwInfoUtils.GetSerialPortName(mRtSettings.ComPort);
 
                                 rc = true;

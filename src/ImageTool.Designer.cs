@@ -486,6 +486,7 @@ namespace ImageTool
             this.comboBox_EncMode.Size = new System.Drawing.Size(120, 21);
             this.comboBox_EncMode.TabIndex = 1;
             this.comboBox_EncMode.SelectedIndex = 0;
+            this.comboBox_EncMode.SelectedIndexChanged += new System.EventHandler(this.comboBox_EncMode_SelectedIndexChanged);
             // 
             // label15
             // 

@@ -506,8 +506,27 @@ namespace ImageTool
             }
         }
 
+        private void comboBox_EncMode_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            keys[(int)encrypt_mode] = textBox_Key.Text;
+            encrypt_mode = (EncryptMode)comboBox_EncMode.SelectedIndex;
+            textBox_Key.Text = keys[(int)encrypt_mode];
+            if (IsChipAmebaD())
+            {
+                textBox_IV.Enabled = (encrypt_mode == EncryptMode.RSIP);
+            }
+        }
+
         private void ImageTool_FormClosing(object sender, FormClosingEventArgs e)
         {
+            bool deviceProfileChanged;
+            bool rtSettingsChanged;
+
+            if (mDeviceProfileLoaded)
+            {
+                this.dataGridView1.EndEdit();
+                this.RebuildDeviceProfileAndRtSettings(out deviceProfileChanged, out rtSettingsChanged);
+            }
             if (this.tabPage_Encrypt.Parent != null)
             {
                 this.SavetoEncryptIniFile();

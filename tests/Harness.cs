@@ -152,12 +152,14 @@ namespace ImageTool.Tests
             Ui.WaitFor(() => Log.Contains(text), "log line \"" + text + "\"; log:\n" + Log, seconds);
         }
 
-        // File > Open through the menu and its dialog.
+        // File > Open through the menu and its dialog; waits for this load's own log line.
         public void Open(string profile)
         {
+            string[] loaded = { "Device profile " + profile + " loaded." };
+            int before = Log.Split(loaded, StringSplitOptions.None).Length;
             Click("toolStripMenuItem_Open");
             Ui.AnswerFileDialog(profile);
-            WaitForLog("Device profile " + profile + " loaded.");
+            Ui.WaitFor(() => Log.Split(loaded, StringSplitOptions.None).Length > before, loaded[0]);
         }
 
         public DataGridViewRow Row(int index)

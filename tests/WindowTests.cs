@@ -60,7 +60,19 @@ namespace ImageTool.Tests
                     Ui.AnswerFileDialog(folder.File("notes.rdev"));
                     Assert.StartsWith("Error: Fail to load device profile", Ui.Alarm());
                     Assert.EndsWith("(NAND-SAMPLE)", Ui.Call(() => window.Form.Text));
+
+                    window.Open(nor);
+                    ComboBox mode = window.Get<ComboBox>("comboBox_EncMode");
+                    TextBox key = window.Get<TextBox>("textBox_Key");
+                    Ui.Do(() => mode.SelectedIndex = 0);
+                    Assert.Equal("11111111111111111111111111111111", Ui.Call(() => key.Text));
+                    Assert.False(Ui.Call(() => window.Get<TextBox>("textBox_IV").Enabled));
+                    Ui.Do(() => key.Text = "44444444444444444444444444444444");
+                    Ui.Do(() => mode.SelectedIndex = 1);
+                    Assert.Equal("22222222222222222222222222222222", Ui.Call(() => key.Text));
+                    Assert.True(Ui.Call(() => window.Get<TextBox>("textBox_IV").Enabled));
                 }
+                Assert.Equal("MODE\t\t\t=RSIP\nRDP_KEY\t\t\t=44444444444444444444444444444444\nRSIP_KEY\t\t=22222222222222222222222222222222\nRSIP_IV\t\t\t=3333333333333333\n", File.ReadAllText(folder.File("Encrypt.ini")));
             }
         }
 
@@ -100,26 +112,52 @@ namespace ImageTool.Tests
                 Assert.Equal(folder.File("copy.rdev"), settings.Profile);
                 Assert.Equal(image, settings.Images[0].ImagePath);
 
+                string app = folder.Image("app.bin", 100, 2);
                 using (Window window = new Window())
                 {
                     Assert.Contains("Device profile " + folder.File("copy.rdev") + " loaded.", window.Log);
                     Assert.Equal("0x08001000", window.Row(0).Cells[Start].Value);
                     Assert.Equal(image, window.Row(0).Cells[ImagePath].Value);
+                    Ui.Post(() => window.Call("dataGridView1_CellContentClick", null, new DataGridViewCellEventArgs(Browse, 1)));
+                    Ui.AnswerFileDialog(app);
+                    Ui.WaitFor(() => app.Equals(window.Row(1).Cells[ImagePath].Value), "the browsed image in the grid");
+                }
+
+                using (Window window = new Window())
+                {
+                    Assert.Equal(image, window.Row(0).Cells[ImagePath].Value);
+                    Assert.Equal(app, window.Row(1).Cells[ImagePath].Value);
                 }
             }
         }
 
         [Fact]
-        public void ComListFollowsPortsThatComeAndGo()
+        public void ComListFollowsPortsThatComeAndGoAndTheChosenPortComesBack()
         {
             using (WorkFolder folder = new WorkFolder())
-            using (Window window = new Window())
+            using (new Board(folder, "COM7"))
+            using (Board board = new Board(folder, "COM8"))
             {
-                using (new Board(folder, "COM7"))
+                string nor = folder.Profile("nor.rdev");
+                using (Window window = new Window())
                 {
-                    Board board = new Board(folder, "COM8");
+                    window.Open(nor);
                     window.SelectPort("COM7");
                     window.SelectPort("COM8");
+                    window.Click("toolStripMenuItem_Save");
+                    window.WaitForLog("Device profile " + nor + " saved.");
+                }
+
+                using (Window window = new Window())
+                {
+                    Assert.EndsWith("(COM8)", Ui.Call(() => window.Get<ComboBox>("comboBox_COM").Text));
+                    Assert.Equal("COM8", Ui.Call(() => window.Get<System.IO.Ports.SerialPort>("serialPort1").PortName));
+                    window.SelectPort("COM7");
+                }
+
+                using (Window window = new Window())
+                {
+                    Assert.EndsWith("(COM7)", Ui.Call(() => window.Get<ComboBox>("comboBox_COM").Text));
                     board.Stop();
                     Ui.WaitFor(() => !Ui.Call(() => window.Get<ComboBox>("comboBox_COM").Items.Cast<string>().Any(i => i.EndsWith("(COM8)"))), "COM8 to leave the list");
                 }
