@@ -312,7 +312,7 @@ namespace ImageTool
 		/*
 		 * Calculate buffer checksum by sum all bytes
 		 */
-		private int VerifyChecksum(byte[] buf, int index, int sz)
+		internal static int VerifyChecksum(byte[] buf, int index, int sz)
 		{
 			int retVal = ErrorCode.CODE_PROTOCOL_DATA_CHECKSUM;
 			int i;

@@ -388,7 +388,7 @@ namespace ImageTool
 					retVal = ReadBuffer(mRxBuffer, 0, PageSize + 1, timeout); // data + 1 byte: checksum
 					if (retVal == ErrorCode.CODE_OK)
 					{
-						retVal = VerifyChecksum(mRxBuffer, 0, PageSize);
+						retVal = UBurn.VerifyChecksum(mRxBuffer, 0, PageSize);
 						if (retVal == ErrorCode.CODE_OK)
 						{
 							break;
@@ -792,23 +792,6 @@ namespace ImageTool
 				return ErrorCode.CODE_SERIAL_READ_EXCEPTION;
 			}
 			return ErrorCode.CODE_OK;
-		}
-
-		/*
-		 * Verify buffer checksum by sum all bytes, checksum is the byte after data
-		 */
-		private int VerifyChecksum(byte[] buf, int index, int sz)
-		{
-			byte checksum = 0;
-
-			for (int i = 0; i < sz; i++)
-			{
-				checksum += buf[i + index];
-			}
-			if (checksum == buf[sz + index])
-				return ErrorCode.CODE_OK;
-
-			return ErrorCode.CODE_PROTOCOL_DATA_CHECKSUM;
 		}
 	}
 }
