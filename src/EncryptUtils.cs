@@ -15,7 +15,7 @@ namespace ImageTool
       /// </summary>
       public static byte[] Encrypt(byte[] src, int key)
       {
-          string strkey = key.ToString("X");
+          string strkey = key.ToString("X8");
           byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0,8));
 
           MemoryStream srcStream = new MemoryStream(src);
@@ -50,7 +50,7 @@ namespace ImageTool
       /// </summary>
       public static byte[] Decrypt(byte[] src, int key)
       {
-          string strkey = key.ToString("X");
+          string strkey = key.ToString("X8");
           byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0, 8));
 
           MemoryStream srcStream = new MemoryStream(src);
@@ -87,7 +87,7 @@ namespace ImageTool
                 return null;
             string output = null;
 
-            string strkey = key.ToString("X");
+            string strkey = key.ToString("X8");
             byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0,8));
 
             using (DESCryptoServiceProvider provider = new DESCryptoServiceProvider())
@@ -113,7 +113,7 @@ namespace ImageTool
                 return null;
             string output = null;
 
-            string strkey = key.ToString("X");
+            string strkey = key.ToString("X8");
             byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0,8));
             using (DESCryptoServiceProvider provider = new DESCryptoServiceProvider())
             {

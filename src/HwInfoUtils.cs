@@ -99,6 +99,8 @@ namespace ImageTool
 					}
 				}
 			}
+			queryCollection.Dispose();
+			search.Dispose();
 
 			return ret;
 		}

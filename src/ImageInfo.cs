@@ -26,11 +26,11 @@ namespace ImageTool
 
         public ImageInfo(ImageInfo info)
         {
-            this.ImageName = string.IsNullOrEmpty(info.ImageName) ? null : string.Copy(info.ImageName);
+            this.ImageName = info.ImageName == null ? null : string.Copy(info.ImageName);
             this.StartAddress = info.StartAddress;
             this.EndAddress = info.EndAddress;
             this.FullErase = info.FullErase;
-            this.Description = string.IsNullOrEmpty(info.Description) ? null : string.Copy(info.Description);
+            this.Description = info.Description == null ? null : string.Copy(info.Description);
         }
 
         public ImageInfo(string imageName, uint startAddress, uint endAddress, bool eraseAll, string description)

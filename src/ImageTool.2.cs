@@ -1199,9 +1199,9 @@ namespace ImageTool
                     HandleAlarm(AlarmLevel.Warning, "Serial port {0} unexpectedly closed!", serialPort1.PortName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Download_UpdateLog(String.Format("ERROR: Flash {0} fail, {1}!\n", erase ? "erase" : "read", ex.Message));
             }
         }
 

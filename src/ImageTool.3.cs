@@ -276,9 +276,16 @@ namespace ImageTool
 
         private void textBox_EraseAddr_LostFocus(object sender, EventArgs e)
         {
-            if ((Convert.ToUInt32(textBox_EraseAddr.Text, 16)& 0xfff) != 0)
+            try
             {
-                HandleAlarm(AlarmLevel.Warning, "Flash start address need to be 4kb aligned!");
+                if ((Convert.ToUInt32(textBox_EraseAddr.Text, 16)& 0xfff) != 0)
+                {
+                    HandleAlarm(AlarmLevel.Warning, "Flash start address need to be 4kb aligned!");
+                }
+            }
+            catch
+            {
+                HandleAlarm(AlarmLevel.Warning, "Invalid erase address: " + textBox_EraseAddr.Text);
             }
         }
 
@@ -994,7 +1001,7 @@ namespace ImageTool
                             Int64 rbackSize = (Int64)(addr - alignedAddr) + rlen;
                             if (addr > alignedAddr)
                             {
-                                TXsum -= (addr - (Int64)tlen - alignedAddr);
+                                TXsum -= (addr - alignedAddr);
                             }
                             syncStream.Seek(-rbackSize, SeekOrigin.Current);
                             addr = alignedAddr + mDeviceInfo.FlashBlockSize;

@@ -376,6 +376,10 @@ namespace ImageTool
                 {
                     this.PostUpdate(false);
                 }
+                else
+                {
+                    this.InitialPostUpdate();
+                }
             }
             else
             {

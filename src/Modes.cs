@@ -191,8 +191,10 @@ namespace ImageTool
 			}
 			if (len != 0) {
 				// Encrypts the counter block into ecount_buf to make one block of keystream for
-				// the tail. n is always 0 here, because the first loop only stops early when len
+				// the tail: func XORs its input with the keystream, so ecount_buf is cleared
+				// first. n is always 0 here, because the first loop only stops early when len
 				// reaches 0.
+				memset(ecount_buf, 0, 16);
 				func(ecount_buf, ecount_buf, 1, key, ivec);
 				++ctr32;
 				PUTU32(ivec + 12, ctr32);

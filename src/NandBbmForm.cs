@@ -59,7 +59,7 @@ namespace ImageTool
         private string GetBlockAddressDisplayText(uint block) {
             UDeviceInfo deviceInfo = mDownloadInterface.Download_UsbGetDeviceInfo();
             uint addr = block * deviceInfo.FlashBlockSize + 0x08000000u;
-            uint page = block * deviceInfo.FlashBlockSize / deviceInfo.FlashPageSize;
+            uint page = block * (deviceInfo.FlashBlockSize / deviceInfo.FlashPageSize);
             return string.Format("0x{0:X8} (0x{1:X6} - {2})", addr, page, block);
         }
 
@@ -155,10 +155,10 @@ namespace ImageTool
             }
 
             if (blockStatus == 0x27 || blockStatus == 0x28 || blockStatus == 0x29) {
-                // 2 bits per page, 32 pages in each 64-bit word
+                // 2 bits per page, 32 pages in each 64-bit word: the two words hold 64 pages
                 int pageStatusNibble = 0;
 
-                for (int i = 0; i < deviceInfo.FlashPagesPerBlock; ++i) {
+                for (int i = 0; i < deviceInfo.FlashPagesPerBlock && i < 64; ++i) {
                     if (i < 32) {
                         pageStatusNibble = (int)((pageStatus[0] >> (i * 2)) & 0x03);
                     } else {
@@ -239,7 +239,7 @@ namespace ImageTool
                         return;
                     }
 
-                    pageAddr = i * deviceInfo.FlashBlockSize / deviceInfo.FlashPageSize;
+                    pageAddr = i * (deviceInfo.FlashBlockSize / deviceInfo.FlashPageSize);
                     if (checkBox_CheckWeakBlocks.Checked) {
                         ulong[] pageStatusArray = new ulong[2];
                         errorCode = mDownloadInterface.Download_UsbCheckNandBlockStatus(pageAddr, out blkStatus, ref pageStatusArray);

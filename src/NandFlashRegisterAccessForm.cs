@@ -135,7 +135,7 @@ namespace ImageTool
 
         private void backgroundWorker_NandOpStatusReg_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            int result = (int)e.Result;
+            int result = (e.Error == null) ? (int)e.Result : 238;
             string log;
 
             mDownloadInterface.Download_CloseSerialPort();
@@ -246,7 +246,7 @@ namespace ImageTool
                 ret = mDownloadInterface.Download_UsbReadNandStatusRegister(cmd, addr, out val);
                 if (ret == UErrno.OK)
                 {
-                    label_NandRxStsRegVal.Text = String.Format("0x{0:X2}", val);
+                    Invoke(new Action(() => label_NandRxStsRegVal.Text = String.Format("0x{0:X2}", val)));
                 }
                 else
                 {
@@ -334,6 +334,11 @@ namespace ImageTool
 
         private void UpdateNandButtonStatus(bool status)
         {
+            if (InvokeRequired)
+            {
+                Invoke(new Action<bool>(UpdateNandButtonStatus), status);
+                return;
+            }
             button_NandRxStatus.Enabled = status;
             button_NandTxStatus.Enabled = status;
         }

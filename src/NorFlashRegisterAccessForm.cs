@@ -66,7 +66,7 @@ namespace ImageTool
             if (ret == 0)
             {
                 this.mDownloadInterface.Download_UpdateLog("Read NOR flash register done.\n");
-                label_RxStsRegVal.Text = String.Format("0x{0:X2}", RxStsVal);
+                this.Invoke(new Action(() => label_RxStsRegVal.Text = String.Format("0x{0:X2}", RxStsVal)));
 
                 return ret;
             }
@@ -166,7 +166,7 @@ namespace ImageTool
             else
             {
                 this.mDownloadInterface.Download_UpdateLog("Read NOR flash register done.\n");
-                label_RxStsRegVal.Text = String.Format("0x{0:X2}", RxStsRegVal[0]);
+                this.Invoke(new Action(() => label_RxStsRegVal.Text = String.Format("0x{0:X2}", RxStsRegVal[0])));
             }
 
             return ret;
@@ -232,6 +232,11 @@ namespace ImageTool
 
         private void UpdateNorButtonStatus(bool status)
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new Action<bool>(this.UpdateNorButtonStatus), status);
+                return;
+            }
             button_RxStatus.Enabled = status;
             button_TxStatus.Enabled = status;
         }
@@ -355,15 +360,15 @@ namespace ImageTool
             }
             catch (Exception ex)
             {
-                Console.WriteLine("{0} NOR flash register exception: {1}",
-                    Rx_Tx_Flag ? "Read" : "Write", ex.Message);
+                this.mDownloadInterface.Download_UpdateLog(String.Format("{0} NOR flash register exception: {1}\n",
+                    Rx_Tx_Flag ? "Read" : "Write", ex.Message));
                 e.Result = 238;
             }
         }
 
         private void backgroundWorker_OpStatusReg_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            int ret = (int)e.Result;
+            int ret = (e.Error == null) ? (int)e.Result : 238;
 
             this.mDownloadInterface.Download_CloseSerialPort();
             this.UpdateNorButtonStatus(true);
@@ -407,6 +412,12 @@ namespace ImageTool
                     this.textBox_TxStsRegVal2.Enabled = true;
                     this.textBox_TxStsRegVal3.Enabled = false;
                 }
+            }
+            else
+            {
+                this.textBox_TxStsRegVal1.Enabled = false;
+                this.textBox_TxStsRegVal2.Enabled = this.comboBox_TxStsRegCmd.SelectedIndex == 1;
+                this.textBox_TxStsRegVal3.Enabled = this.comboBox_TxStsRegCmd.SelectedIndex == 2;
             }
         }
 
@@ -679,6 +690,7 @@ namespace ImageTool
             this.comboBox_TxStsRegCmd.Name = "comboBox_TxStsRegCmd";
             this.comboBox_TxStsRegCmd.Size = new System.Drawing.Size(330, 20);
             this.comboBox_TxStsRegCmd.TabIndex = 59;
+            this.comboBox_TxStsRegCmd.SelectedIndexChanged += new System.EventHandler(this.comboBox_TxStsRegLen_SelectedIndexChanged);
             // 
             // label4
             // 

@@ -30,10 +30,10 @@ namespace ImageTool
         {
             if (profile != null)
             {
-                this.ChipID = string.IsNullOrEmpty(profile.ChipID) ? null : string.Copy(profile.ChipID);
+                this.ChipID = profile.ChipID == null ? null : string.Copy(profile.ChipID);
                 this.Flash = profile.Flash;
                 this.LargeCapacityFlashSupport = profile.LargeCapacityFlashSupport;
-                this.Floader = string.IsNullOrEmpty(profile.Floader) ? null : string.Copy(profile.Floader);
+                this.Floader = profile.Floader == null ? null : string.Copy(profile.Floader);
                 this.FloaderAddress = profile.FloaderAddress;
                 this.FloaderBaudrate = profile.FloaderBaudrate;
                 this.LogBaudrate = profile.LogBaudrate;

@@ -219,6 +219,7 @@ namespace ImageTool
 				return true;
 			}
 			catch {
+				File.Delete("ota_header.bin");
 				Console.WriteLine("ERROR: generate ota_header.bin failed.");
 				return false;
 			}

@@ -17,7 +17,7 @@ namespace ImageTool
 
         public RtImageInfo(RtImageInfo info)
         {
-            this.ImagePath = string.IsNullOrEmpty(info.ImagePath) ? null : string.Copy(info.ImagePath);
+            this.ImagePath = info.ImagePath == null ? null : string.Copy(info.ImagePath);
             this.Enabled = info.Enabled;
         }
 

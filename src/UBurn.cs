@@ -267,7 +267,7 @@ namespace ImageTool
 					break;
 
 				SysUtils.AccurateWait(10); //sleep to release CPU: 10 ms
-				timeoutInMilliseconds -= 10;
+				timeoutInMilliseconds -= Math.Min(timeoutInMilliseconds, 10);
 			} while (timeoutInMilliseconds > 0);
 
 			return retVal;
@@ -290,7 +290,10 @@ namespace ImageTool
 			int len = 0;
 			try
 			{
-				len = mSerialPort.Read(buf, offset, size);
+				while (len < size)
+				{
+					len += mSerialPort.Read(buf, offset + len, size - len);
+				}
 				if (len == size)
 				{
 					retVal = ErrorCode.CODE_OK;

@@ -54,9 +54,14 @@ namespace ImageTool.Tests
                 using (Window window = UsbTests.Ready(folder, folder.Profile("nor.rdev"), "COM7"))
                 {
                     NorFlashRegisterAccessForm form = OpenForm<NorFlashRegisterAccessForm>(window, "norFlashStatusRegisterAccessToolStripMenuItem");
+                    Control.CheckForIllegalCrossThreadCalls = true; // as under a debugger; the next window turns it off
                     Assert.Equal("0x08", ReadRegister(window, form, "comboBox_RxStsRegCmd", 0, "button_RxStatus", "label_RxStsRegVal"));
 
                     Assert.Equal("0x1C", WriteAndReadNorRegister1(window, form, "1C"));
+
+                    // Register 2 alone: its value box is the one to fill.
+                    Ui.Do(() => Field<ComboBox>(form, "comboBox_TxStsRegCmd").SelectedIndex = 1);
+                    Assert.Equal(new[] { false, true, false }, Ui.Call(() => new[] { "textBox_TxStsRegVal1", "textBox_TxStsRegVal2", "textBox_TxStsRegVal3" }.Select(b => Field<TextBox>(form, b).Enabled).ToArray()));
                     Ui.Do(() => form.Close());
                 }
             }
@@ -72,6 +77,7 @@ namespace ImageTool.Tests
                 using (Window window = UsbTests.Ready(folder, folder.Profile("nand.rdev"), "COM7"))
                 {
                     NandFlashRegisterAccessForm form = OpenForm<NandFlashRegisterAccessForm>(window, "nandFlashStatusRegisterAccessToolStripMenuItem");
+                    Control.CheckForIllegalCrossThreadCalls = true; // as under a debugger; the next window turns it off
                     Assert.Equal("0x38", ReadRegister(window, form, "comboBox_NandRxStsRegAddr", 0, "button_NandRxStatus", "label_NandRxStsRegVal"));
                     Assert.Equal("0x10", ReadRegister(window, form, "comboBox_NandRxStsRegAddr", 1, "button_NandRxStatus", "label_NandRxStsRegVal"));
                     Assert.Equal("0x00", ReadRegister(window, form, "comboBox_NandRxStsRegAddr", 2, "button_NandRxStatus", "label_NandRxStsRegVal"));

@@ -165,6 +165,32 @@ namespace ImageTool.Tests
                 }
                 Assert.Equal(num1, num2);
                 Assert.Equal(iv1, iv2);
+
+                // The ctr32 variant over the same pieces, with a block function that runs the counter's low 32 bits.
+                Modes.ctr128_f blocks = (input, output, count, schedule, ivec) =>
+                {
+                    byte[] counter = new byte[16], stream = new byte[16];
+                    fixed (byte* c = counter, s = stream)
+                    {
+                        for (int i = 0; i < 16; i++) c[i] = ivec[i];
+                        for (uint b = 0; b < count; b++)
+                        {
+                            aes.AES_ecb_encrypt_round(c, s, 16, (AESEncrypt.AES_KEY*)schedule, 1);
+                            for (int i = 0; i < 16; i++) output[b * 16 + i] = (byte)(input[b * 16 + i] ^ s[i]);
+                            uint low = ((uint)c[12] << 24 | (uint)c[13] << 16 | (uint)c[14] << 8 | c[15]) + 1;
+                            c[12] = (byte)(low >> 24); c[13] = (byte)(low >> 16); c[14] = (byte)(low >> 8); c[15] = (byte)low;
+                        }
+                    }
+                };
+                byte[] iv3 = new byte[16], ecount3 = new byte[16], ctr32 = new byte[53];
+                uint num3 = 0;
+                fixed (byte* i3 = iv3, e3 = ecount3, p3 = ctr32)
+                {
+                    Modes.CRYPTO_ctr128_encrypt_ctr32(pp, p3, 5, &k, i3, e3, &num3, blocks);
+                    Modes.CRYPTO_ctr128_encrypt_ctr32(pp + 5, p3 + 5, 29, &k, i3, e3, &num3, blocks);
+                    Modes.CRYPTO_ctr128_encrypt_ctr32(pp + 34, p3 + 34, 19, &k, i3, e3, &num3, blocks);
+                }
+                Assert.Equal(whole, ctr32);
             }
 
             Assert.Equal(whole, pieces);
@@ -197,6 +223,10 @@ namespace ImageTool.Tests
             string text = EncryptUtils.Encrypt("{\"ChipID\":\"RTL872XD\"}", 0x12345678);
             Assert.DoesNotContain("ChipID", text);
             Assert.Equal("{\"ChipID\":\"RTL872XD\"}", EncryptUtils.Decrypt(text, 0x12345678));
+
+            // A key whose hex text is shorter than eight digits.
+            Assert.Equal(data, EncryptUtils.Decrypt(EncryptUtils.Encrypt(data, 0x1234), 0x1234));
+            Assert.Equal("RTL872XD", EncryptUtils.Decrypt(EncryptUtils.Encrypt("RTL872XD", 0x1234), 0x1234));
         }
 
         [Fact]
@@ -206,7 +236,10 @@ namespace ImageTool.Tests
             profile.ChipID = "RTL872XD";
             profile.Flash = PrivevioFlashType.NAND;
             profile.FloaderBaudrate = 1500000;
+            profile.Floader = "floader.bin";
             profile.Images.Add(new ImageInfo("boot", 0x08000000, 0x08020000, true, "boot image"));
+            profile.Images.Add(new ImageInfo());
+            Assert.Equal(profile, new PrivevioDeviceProfile(profile));
 
             string plain = Path.Combine(dir, "plain.json");
             string encrypted = Path.Combine(dir, "sub", "profile.rdev");

@@ -94,6 +94,7 @@ namespace ImageTool.Tests
                 using (Window window = UsbTests.Ready(folder, folder.Profile("nor.rdev"), "COM7"))
                 {
                     NorFlashRegisterAccessForm form = AdvancedTests.OpenForm<NorFlashRegisterAccessForm>(window, "norFlashStatusRegisterAccessToolStripMenuItem");
+                    Control.CheckForIllegalCrossThreadCalls = true; // as under a debugger; the next window turns it off
                     Assert.Equal("0x04", AdvancedTests.ReadRegister(window, form, "comboBox_RxStsRegCmd", 0, "button_RxStatus", "label_RxStsRegVal"));
                     Assert.Matches("^0x[0-9A-F]{2}$", AdvancedTests.ReadRegister(window, form, "comboBox_RxStsRegCmd", 1, "button_RxStatus", "label_RxStsRegVal"));
                     Assert.Matches("^0x[0-9A-F]{2}$", AdvancedTests.ReadRegister(window, form, "comboBox_RxStsRegCmd", 2, "button_RxStatus", "label_RxStsRegVal"));

@@ -42,16 +42,18 @@ namespace ImageTool.Tests
             return flash.Skip(offset).Take(length).ToArray();
         }
 
+        // The board hands its replies on in pieces, as a USB-serial bridge can.
         [Fact]
         public void DownloadToNorWritesBothImages()
         {
             using (WorkFolder folder = new WorkFolder())
-            using (Board board = new Board(folder, "COM7"))
+            using (Board board = new Board(folder, "COM7", "--split 64"))
             {
                 string boot = folder.Image("boot.bin", 5000, 1);
                 string app = folder.Image("app.bin", 70001, 2);
                 using (Window window = Ready(folder, folder.Profile("nor.rdev"), "COM7", boot, app))
                 {
+                    System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true; // as under a debugger; the next window turns it off
                     Download(window);
                     Assert.Contains("* BootMediaType:NOR", window.Log);
                     Assert.Contains("boot download done.", window.Log);
@@ -79,6 +81,23 @@ namespace ImageTool.Tests
                     window.WaitForLog("WARN: Images download aborted!");
                     Assert.DoesNotContain("All images download done.", window.Log);
                 }
+            }
+        }
+
+        // A checksum over more than 5 MB waits a time that is no multiple of 10 ms; a board in its log console stays silent.
+        [Fact]
+        public void NorChecksumOfASilentBoardTimesOut()
+        {
+            using (WorkFolder folder = new WorkFolder())
+            using (Board board = new Board(folder, "COM7", "--mode uart"))
+            using (System.IO.Ports.SerialPort port = new System.IO.Ports.SerialPort("COM7", 115200))
+            {
+                UBurn burn = new UBurn(port);
+                port.Open();
+                uint sum = 0;
+                System.Threading.Tasks.Task<int> checksum = System.Threading.Tasks.Task.Run(() => burn.NOR_CalculateChecksum(ref sum, UBurn.FLASH_BASE_ADDR, 0x500000));
+                Assert.True(checksum.Wait(30000), "the checksum request never timed out");
+                Assert.Equal(ErrorCode.CODE_SERIAL_READ_TIMEOUT, checksum.Result);
             }
         }
 
@@ -120,7 +139,7 @@ namespace ImageTool.Tests
         public void DownloadToNandLandsAroundBadAndFailingBlocks()
         {
             using (WorkFolder folder = new WorkFolder())
-            using (Board board = new Board(folder, "COM7", "--flash nand --bad 1 --fail-block 5"))
+            using (Board board = new Board(folder, "COM7", "--flash nand --bad 1 --fail-block 5 --fail-page 3"))
             {
                 string boot = folder.Image("boot.bin", 300000, 6);
                 string app = folder.Image("app.bin", 400000, 7);

@@ -18,13 +18,34 @@ namespace ImageTool.Tests
         public void StartsWithoutSettingsAndWritesDefaults()
         {
             using (WorkFolder folder = new WorkFolder())
-            using (Window window = new Window())
             {
-                Assert.True(File.Exists(folder.File("Setting.json")));
-                Assert.Contains("No valid device profile loaded", window.Log);
-                Assert.Null(Ui.Call(() => window.Get<TabPage>("tabPage_Encrypt").Parent));
-                Assert.Null(Ui.Call(() => window.Get<TabPage>("tabPage_Generate").Parent));
-                Assert.Null(Ui.Call(() => window.Get<TabPage>("tabPage_Security").Parent));
+                using (Window window = new Window())
+                {
+                    Assert.True(File.Exists(folder.File("Setting.json")));
+                    Assert.Contains("No valid device profile loaded", window.Log);
+                    Assert.Null(Ui.Call(() => window.Get<TabPage>("tabPage_Encrypt").Parent));
+                    Assert.Null(Ui.Call(() => window.Get<TabPage>("tabPage_Generate").Parent));
+                    Assert.Null(Ui.Call(() => window.Get<TabPage>("tabPage_Security").Parent));
+                }
+
+                // The settings name a profile that is gone: the window starts as with none.
+                folder.Settings(s => s.Profile = folder.File("gone.rdev"));
+                using (Window window = new Window())
+                {
+                    Assert.Contains("No valid device profile loaded", window.Log);
+                    Assert.Null(Ui.Call(() => window.Get<TabPage>("tabPage_Encrypt").Parent));
+                    TextBox address = window.Get<TextBox>("textBox_EraseAddr");
+                    Assert.Equal("0x08000000", Ui.Call(() => address.Text));
+
+                    // Leaving the erase address empty warns and the window stays.
+                    Ui.Post(() =>
+                    {
+                        address.Text = "";
+                        address.Focus();
+                        window.Get<TextBox>("textBox_EraseSize").Focus();
+                    });
+                    Assert.Equal("Warning: Invalid erase address: ", Ui.Alarm(10));
+                }
             }
         }
 

@@ -11,8 +11,8 @@ marks in the OOB). Programming only clears bits, erasing sets them back, and eve
 computed from that flash and those registers.
 
   python3 device.py COM7 [--dir DIR] [--mode usb|uart] [--flash nor|nand] [--protect HEX]
-                         [--bad N,N] [--weak N,N] [--fail-block N] [--addr-bytes 3|4]
-                         [--mid HEX] [--dump FILE]
+                         [--bad N,N] [--weak N,N] [--fail-block N] [--fail-page N]
+                         [--addr-bytes 3|4] [--mid HEX] [--split N] [--dump FILE]
 
 The port is published as DIR/COM7 (a symlink to the pty slave) and DIR/COM7.pnp (the PnP device
 ID the port reports); both are removed on SIGTERM/SIGINT. A log of each request goes to stderr.
@@ -129,11 +129,11 @@ class NandFlash:
     MAKERS = {0xC8: "GIGADEVICE", 0xEF: "WINBOND", 0x2C: "MICRON", 0xC2: "MACRONIX",
               0xE5: "DOSILICON"}
 
-    def __init__(self, protect, mid, bad, weak, fail):
+    def __init__(self, protect, mid, bad, weak, fail, fail_page):
         self.pages = self.ppb * self.blocks
         self.data = bytearray(b"\xff") * (self.pages * self.page_size)
         self.spare = bytearray(b"\xff") * (self.pages * self.oob)
-        self.mid, self.weak, self.fail_once = mid, set(weak), set(fail)
+        self.mid, self.weak, self.fail_once, self.fail_page = mid, set(weak), set(fail), fail_page
         self.bp_mask = 0x78 if mid in (0xEF, 0x2C) else 0x38
         self.regs = {0xA0: protect & 0xFE, 0xB0: 0x10}      # protection, feature (ECC_EN)
         if mid in (0xE5, 0xC8, 0x2C):
@@ -188,7 +188,7 @@ class NandFlash:
         blk = self._page(page)
         self._writable()
         self._good(blk)
-        if blk in self.fail_once:
+        if blk in self.fail_once and page % self.ppb == self.fail_page:
             self.fail_once.discard(blk)
             self.spare[blk * self.ppb * self.oob] = 0x00    # worn out: becomes a bad block
             self.p_fail = True
@@ -260,8 +260,8 @@ class NandFlash:
 class Port:
     """Master side of the pty. EIO means the program has the slave closed: wait, read again."""
 
-    def __init__(self, master, slave_path):
-        self.fd, self.path = master, slave_path
+    def __init__(self, master, slave_path, split=0):
+        self.fd, self.path, self.split = master, slave_path, split
         self.buf, self.open, self.last_io = bytearray(), False, time.monotonic()
         os.set_blocking(master, False)
 
@@ -314,6 +314,11 @@ class Port:
             pass
 
     def write(self, data):
+        if self.split and len(data) > self.split:   # as a USB-serial bridge hands it on: in pieces
+            for i in range(0, len(data), self.split):
+                self.write(data[i:i + self.split])
+                time.sleep(0.005)
+            return
         view, end = memoryview(bytes(data)), time.monotonic() + 2.0
         while view and time.monotonic() < end:
             try:
@@ -628,17 +633,21 @@ def main():
     ap.add_argument("--bad", type=numbers, default=[], help="NAND blocks marked bad, N,N")
     ap.add_argument("--weak", type=numbers, default=[], help="NAND blocks with bitflips, N,N")
     ap.add_argument("--fail-block", type=numbers, default=[],
-                    help="NAND block(s) whose first page program fails once, then turn bad")
+                    help="NAND block(s) whose page program fails once, then turn bad")
+    ap.add_argument("--fail-page", type=int, default=0,
+                    help="page of such a block, counted in the block, that fails (default 0)")
     ap.add_argument("--addr-bytes", type=int, choices=(3, 4), default=4,
                     help="UART: address bytes in XM_ERASE/XM_READ/XM_CHKSM")
     ap.add_argument("--mid", type=lambda s: int(s, 16), default=0xC8,
                     help="NAND maker ID, hex (default C8)")
+    ap.add_argument("--split", type=int, default=0,
+                    help="send replies in pieces of N bytes, 5 ms apart")
     ap.add_argument("--dump", help="write the flash contents to this file on exit")
     o = ap.parse_args()
     if o.mode == "uart" and o.flash == "nand":
         ap.error("the program does not support NAND over UART")
     if o.flash == "nand":
-        flash = NandFlash(o.protect, o.mid, o.bad, o.weak, o.fail_block)
+        flash = NandFlash(o.protect, o.mid, o.bad, o.weak, o.fail_block, o.fail_page)
     else:
         flash = NorFlash(o.protect)
 
@@ -658,7 +667,7 @@ def main():
         os.symlink(slave_path, link)
         log("%s -> %s (%s, %s, PnP %s)" % (link, slave_path, o.mode, flash.kind,
                                             PNP_USB if o.mode == "usb" else PNP_UART))
-        Board(Port(master, slave_path), flash, o.mode, o.addr_bytes).run()
+        Board(Port(master, slave_path, o.split), flash, o.mode, o.addr_bytes).run()
     except KeyboardInterrupt:
         pass
     finally:
