@@ -1,3 +1,7 @@
+/*
+ * The window's UART download mode through XModem, beside the settings it shows from the device profile and
+ * rebuilds from the grid, the serial port, and the Erase and Read buttons (USB and UART).
+ */
 using System;
 using System.IO;
 using System.Threading;

@@ -1,3 +1,7 @@
+/*
+ * The window's USB download mode through UBurn, beside the Download button, the DownloadInterface and
+ * AlarmInterface members that the Advanced forms call, and the small control handlers.
+ */
 using System;
 using System.IO;
 using System.IO.Ports;
