@@ -7,9 +7,9 @@ namespace ImageTool
         public static DialogResult Show(string message, string title)
         {
         	DialogResult result;
-            using (ConfirmForm alarmform = new ConfirmForm())
+            using (ConfirmForm confirmform = new ConfirmForm())
             {
-            	result = alarmform.ShowDialog(message, title);
+            	result = confirmform.ShowDialog(message, title);
             }
         	return result;
         }

@@ -27,7 +27,7 @@ namespace ImageTool
         {
             this.components = new System.ComponentModel.Container();
             this.menuStrip1 = new System.Windows.Forms.MenuStrip();
-            this.chipSelectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.fileToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem_Open = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem_Save = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem_SaveAs = new System.Windows.Forms.ToolStripMenuItem();
@@ -95,7 +95,7 @@ namespace ImageTool
             // menuStrip1
             // 
             this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-                this.chipSelectToolStripMenuItem,
+                this.fileToolStripMenuItem,
                 this.configToolStripMenuItem,
                 this.advancedToolStripMenuItem});
             this.menuStrip1.Location = new System.Drawing.Point(0, 0);
@@ -103,14 +103,14 @@ namespace ImageTool
             this.menuStrip1.Size = new System.Drawing.Size(820, 24);
             this.menuStrip1.TabIndex = 0;
             // 
-            // chipSelectToolStripMenuItem
+            // fileToolStripMenuItem
             // 
-            this.chipSelectToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
                 this.toolStripMenuItem_Open,
                 this.toolStripMenuItem_Save,
                 this.toolStripMenuItem_SaveAs});
-            this.chipSelectToolStripMenuItem.Name = "chipSelectToolStripMenuItem";
-            this.chipSelectToolStripMenuItem.Text = "File";
+            this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
+            this.fileToolStripMenuItem.Text = "File";
             // 
             // toolStripMenuItem_Open
             // 

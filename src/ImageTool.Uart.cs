@@ -152,7 +152,7 @@ namespace ImageTool
             bool ok = false;
             int baudrate = Convert.ToInt32(comboBox_Baudrate.Text);
             RtSettings rtSettings = new RtSettings(mRtSettings);
-            PrivevioDeviceProfile deviderProfile = new PrivevioDeviceProfile(mDeviceProfile);
+            PrivevioDeviceProfile deviceProfile = new PrivevioDeviceProfile(mDeviceProfile);
             ImageInfoList images = new ImageInfoList();
             RtImageInfoList rtImages = new RtImageInfoList();
 
@@ -189,7 +189,7 @@ namespace ImageTool
                     : (int)PrivevioBootCfg.DEFAULT);
 
                 // Rebuild DeviceProfile
-                deviderProfile.LogBaudrate = baudrate;
+                deviceProfile.LogBaudrate = baudrate;
 
                 foreach (DataGridViewRow row in dataGridView1.Rows)
                 {
@@ -291,16 +291,16 @@ namespace ImageTool
                         rtImages.Add(rtImageInfo);
                     }
                 }
-                deviderProfile.Images.Clear();
-                deviderProfile.Images.AddRange(images);
+                deviceProfile.Images.Clear();
+                deviceProfile.Images.AddRange(images);
                 rtSettings.Images.Clear();
                 rtSettings.Images.AddRange(rtImages);
 
-                if (!mDeviceProfile.Equals(deviderProfile))
+                if (!mDeviceProfile.Equals(deviceProfile))
                 {
                     deviceProfileChanged = true;
                     mDeviceProfile.Images.Clear();
-                    mDeviceProfile = new PrivevioDeviceProfile(deviderProfile);
+                    mDeviceProfile = new PrivevioDeviceProfile(deviceProfile);
                 }
                 if (!mRtSettings.Equals(rtSettings))
                 {
@@ -558,7 +558,7 @@ namespace ImageTool
                     return;
                 }
 
-                // Swtich to Burn mode
+                // Switch to Burn mode
                 rc = EnterUartDownloadMode();
                 if (rc < 0)
                 {
@@ -742,7 +742,7 @@ namespace ImageTool
 
             // Reset XModem
             mXModem.XModemReset();
-            // Comsume the remain C (because of erase_flash)
+            // Consume the remaining C (because of erase_flash)
             serialPort1.DiscardInBuffer();
             if (!mXModem.Handshake())
             {
@@ -831,8 +831,8 @@ namespace ImageTool
             byte endbyte = 0x00;
             FileStream fs = new FileStream(filepath, FileMode.Open, FileAccess.Read);
             UInt32 tmp = (UInt32)fs.Length;
-            UInt32 reminder = tmp & 0x3;// 4 byte align
-            UInt32 count = (tmp - reminder) / 4;
+            UInt32 remainder = tmp & 0x3;// 4 byte align
+            UInt32 count = (tmp - remainder) / 4;
             int i = 0;
             BinaryReader br = new BinaryReader(fs);
             while (count-- != 0)
@@ -840,7 +840,7 @@ namespace ImageTool
                 result = br.ReadUInt32();
                 sum += result;
             }
-            for (; i < reminder; i++)
+            for (; i < remainder; i++)
             {
                 endbyte = br.ReadByte();
                 sum += (UInt32)endbyte << (i * 8);
@@ -1038,7 +1038,7 @@ namespace ImageTool
                                 return;
                             }
 
-                            if (Uburn_IsNand())
+                            if (UBurn_IsNand())
                             {
                                 uint pnum = mUBurn.NAND_GetSizeInPage(sizeByte);
                                 rc = mUBurn.NAND_EraseFlash(addr, pnum, false);
@@ -1088,7 +1088,7 @@ namespace ImageTool
                         }
                         else
                         {
-                            if (Uburn_IsNand())
+                            if (UBurn_IsNand())
                             {
                                 uint pnum = mUBurn.NAND_GetSizeInPage(sizeByte);
                                 rc = mUBurn.NAND_ReadFlash(

@@ -354,7 +354,7 @@ namespace ImageTool
                 return UErrno.SYS_CANCEL;
 
             /* Select USB interface */
-            ret = Uburn_Activate();
+            ret = UBurn_Activate();
             if (ret != UErrno.OK)
                 return ret;
 
@@ -362,7 +362,7 @@ namespace ImageTool
                 return UErrno.SYS_CANCEL;
 
             /* Handshake */
-            ret = Uburn_Handshake();
+            ret = UBurn_Handshake();
             if (ret != UErrno.OK)
                 return ret;
 
@@ -370,7 +370,7 @@ namespace ImageTool
                 return UErrno.SYS_CANCEL;
 
             /* Download flashloader */
-            ret = Uburn_DownloadFloader();
+            ret = UBurn_DownloadFloader();
             if (ret != UErrno.OK)
                 return ret;
 
@@ -378,14 +378,14 @@ namespace ImageTool
                 return UErrno.SYS_CANCEL;
 
             /* Select USB interface */
-            ret = Uburn_Activate();
+            ret = UBurn_Activate();
             if (ret != UErrno.OK)
                 return ret;
 
             if (worker.CancellationPending)
                 return UErrno.SYS_CANCEL;
 
-            ret = Uburn_QueryDeviceInfo();
+            ret = UBurn_QueryDeviceInfo();
             
             return ret;
 
@@ -500,18 +500,18 @@ namespace ImageTool
             AlarmUtils.HandleAlarm(this, level, format, objects);
         }
 
-        private int Uburn_Activate()
+        private int UBurn_Activate()
         {
             return mUBurn.Activate();
         }
 
-        private bool Uburn_IsNand()
+        private bool UBurn_IsNand()
         {
             return mUBurn.IsBootFromNAND();
         }
 
         /* Query the connected device */
-        private int Uburn_QueryDeviceInfo()
+        private int UBurn_QueryDeviceInfo()
         {
             int ret = mUBurn.Query(ref mDeviceInfo, mRtSettings.ProgramConfig);
             if (ret != UErrno.OK)
@@ -606,7 +606,7 @@ namespace ImageTool
             protection = 0;
             isLocked = false;
 
-            if (Uburn_IsNand())
+            if (UBurn_IsNand())
             {
                 byte blkprot = 0x38;
                 if ((mDeviceInfo.FlashMID == 0xEF) || (mDeviceInfo.FlashMID == 0x2C))
@@ -697,7 +697,7 @@ namespace ImageTool
         {
             int ret;
 
-            if (Uburn_IsNand())
+            if (UBurn_IsNand())
             {
                 ret = mUBurn.NAND_WriteStatusRegister(0x1f, 0xa0, protection);
             }
@@ -759,7 +759,7 @@ namespace ImageTool
             try
             {
                 /* Select USB interface */
-                ret = Uburn_Activate();
+                ret = UBurn_Activate();
                 if (ret != UErrno.OK)
                 {
                     e.Result = ret;
@@ -777,7 +777,7 @@ namespace ImageTool
                 }
 
                 /* Handshake */
-                ret = Uburn_Handshake();
+                ret = UBurn_Handshake();
                 if (ret != UErrno.OK)
                 {
                     Download_UpdateLog("ERROR: Handshake fail!\n");
@@ -786,7 +786,7 @@ namespace ImageTool
                 }
 
                 /* Download flashloader */
-                ret = Uburn_DownloadFloader();
+                ret = UBurn_DownloadFloader();
                 if (ret != UErrno.OK)
                 {
                     e.Result = ret;
@@ -801,7 +801,7 @@ namespace ImageTool
                 }
 
                 /* Select USB interface */
-                ret = Uburn_Activate();
+                ret = UBurn_Activate();
                 if (ret != UErrno.OK)
                 {
                     e.Result = ret;
@@ -816,7 +816,7 @@ namespace ImageTool
                 }
 
                 /* Get basic device info */
-                ret = Uburn_QueryDeviceInfo();
+                ret = UBurn_QueryDeviceInfo();
                 if (ret != UErrno.OK)
                 {
                     e.Result = ret;
@@ -894,13 +894,13 @@ namespace ImageTool
             int ret = UErrno.OK;
             byte[] buf = new byte[2048];
             long TXsum = 0;
-            long totoalLen;
+            long totalLen;
             int rlen;
 
             using (Stream syncStream = System.IO.File.Open(imagePath, FileMode.Open, FileAccess.Read))
             {
                 UInt32 addr = imageAddr;
-                totoalLen = syncStream.Length;
+                totalLen = syncStream.Length;
                 TXsum = 0;
                 rlen = syncStream.Read(buf, 0, 2048);
                 while (rlen > 0)
@@ -912,7 +912,7 @@ namespace ImageTool
                     }
 
                     TXsum += rlen;
-                    if (TXsum >= totoalLen)
+                    if (TXsum >= totalLen)
                     {
                         break;
                     }
@@ -926,11 +926,11 @@ namespace ImageTool
 
             if (ret == UErrno.OK)
             {
-                Console.WriteLine("Floader TX done: image length = {0} TX size = {1}", totoalLen, TXsum);
+                Console.WriteLine("Floader TX done: image length = {0} TX size = {1}", totalLen, TXsum);
             }
             else
             {
-                Console.WriteLine("Floader TX fail: image length = {0} TX size = {1} error = {2}", totoalLen, TXsum, UErrno.GetErrorText(ret));
+                Console.WriteLine("Floader TX fail: image length = {0} TX size = {1} error = {2}", totalLen, TXsum, UErrno.GetErrorText(ret));
             }
 
             return ret;
@@ -962,7 +962,7 @@ namespace ImageTool
                 TXsum = 0;
                 rlen = syncStream.Read(buf, 0, tlen);
 
-                if (Uburn_IsNand())
+                if (UBurn_IsNand())
                 {
                     UInt32 alignedAddr = UBurn_GetBlockAlignedNandAddress(startAddr);
                     UInt32 addr = alignedAddr;
@@ -1060,7 +1060,7 @@ namespace ImageTool
             return ret;
         }
 
-        private int Uburn_Handshake()
+        private int UBurn_Handshake()
         {
             int ret = UErrno.OK;
             ret = mUBurn.Handshake();
@@ -1079,7 +1079,7 @@ namespace ImageTool
             return ret;
         }
 
-        private int Uburn_DownloadFloader()
+        private int UBurn_DownloadFloader()
         {
             int ret = UErrno.OK;
 
@@ -1104,7 +1104,7 @@ namespace ImageTool
 
             if ((mRtSettings.ProgramConfig & UBurn.CFG_FLASH_ERASE_STRATEGY_MASK) == 0)
             {
-                /* No embbed erase support, do erase operation in the loader */
+                /* No embedded erase support, do erase operation in the loader */
                 isEraseFlash = true;
             }
             
@@ -1185,7 +1185,7 @@ namespace ImageTool
                 {
                     UInt32 startAddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexStartAddress].FormattedValue, 16);
                     UInt32 endAddr;
-                    if (Uburn_IsNand() || (bool)row.Cells[ImageDownloadTableColumnIndexFullErase].FormattedValue)
+                    if (UBurn_IsNand() || (bool)row.Cells[ImageDownloadTableColumnIndexFullErase].FormattedValue)
                     {
                         endAddr = Convert.ToUInt32((string)row.Cells[ImageDownloadTableColumnIndexEndAddress].FormattedValue, 16);
                     }
@@ -1195,7 +1195,7 @@ namespace ImageTool
                         endAddr = (UInt32)(((((long)startAddr + imageLen - 1) >> 12) + 1) << 12);
                     }
 
-                    if (Uburn_IsNand())
+                    if (UBurn_IsNand())
                     {
                         Download_UpdateLog(String.Format("NAND erase 0x{0:X8} - 0x{1:X8}, {2}KB.\n", startAddr, endAddr, (endAddr - startAddr) / 1024));
                         ret = mUBurn.NAND_EraseFlash(startAddr, mUBurn.NAND_GetSizeInPage(endAddr - startAddr), false);
@@ -1222,7 +1222,7 @@ namespace ImageTool
             uint expected = CalculateChecksum(imagePath);
             uint size = (uint)new FileInfo(imagePath).Length;
 
-            if (Uburn_IsNand())
+            if (UBurn_IsNand())
             {
                 /* The device sums whole pages: the last page is padded with 0xFF */
                 uint paddedSize = mUBurn.NAND_GetSizeInPage(size) * mDeviceInfo.FlashPageSize;

@@ -292,7 +292,7 @@ namespace ImageTool
         private PictureBox pictureBox3;
         private GroupBox groupBox6;
         private MenuStrip menuStrip1;
-        private ToolStripMenuItem chipSelectToolStripMenuItem;
+        private ToolStripMenuItem fileToolStripMenuItem;
         private DataGridView dataGridView1;
         private TextBox textBox_IV;
         private Label label1;

@@ -48,7 +48,7 @@ namespace ImageTool
 		/// </summary>
 		private static unsafe void ctr128_inc_aligned(byte* counter)
 		{
-			/*default is litten endian*/
+			/*default is little endian*/
 			Is_Endian endian = new Is_Endian();
 			endian.little = 1;
 

@@ -52,7 +52,7 @@ namespace ImageTool
             this.Column_Page0 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.Column_Page1 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.Column_Page2 = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.Column_Page = new System.Windows.Forms.DataGridViewTextBoxColumn();
+            this.Column_Page3 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.Column_Page4 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.Column_Page5 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.Column_Page6 = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -336,7 +336,7 @@ namespace ImageTool
             this.Column_Page0,
             this.Column_Page1,
             this.Column_Page2,
-            this.Column_Page,
+            this.Column_Page3,
             this.Column_Page4,
             this.Column_Page5,
             this.Column_Page6,
@@ -441,12 +441,12 @@ namespace ImageTool
             this.Column_Page2.ReadOnly = true;
             this.Column_Page2.Width = 22;
             // 
-            // Column_Page
+            // Column_Page3
             // 
-            this.Column_Page.HeaderText = "3";
-            this.Column_Page.Name = "Column_Page";
-            this.Column_Page.ReadOnly = true;
-            this.Column_Page.Width = 22;
+            this.Column_Page3.HeaderText = "3";
+            this.Column_Page3.Name = "Column_Page3";
+            this.Column_Page3.ReadOnly = true;
+            this.Column_Page3.Width = 22;
             // 
             // Column_Page4
             // 
@@ -982,7 +982,7 @@ namespace ImageTool
         private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page0;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page1;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page2;
-        private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page;
+        private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page3;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page4;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page5;
         private System.Windows.Forms.DataGridViewTextBoxColumn Column_Page6;

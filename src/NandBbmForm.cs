@@ -46,7 +46,7 @@ namespace ImageTool
             }
         }
 
-        private void HandleUpdateAttachProgress(int progress)
+        private void HandleUpdateScanProgress(int progress)
         {
             if (this.InvokeRequired)
             {
@@ -156,22 +156,22 @@ namespace ImageTool
 
             if (blockStatus == 0x27 || blockStatus == 0x28 || blockStatus == 0x29) {
                 // 2 bits per page, 32 pages in each 64-bit word: the two words hold 64 pages
-                int pageStatusNibble = 0;
+                int pageStatusBits = 0;
 
                 for (int i = 0; i < deviceInfo.FlashPagesPerBlock && i < 64; ++i) {
                     if (i < 32) {
-                        pageStatusNibble = (int)((pageStatus[0] >> (i * 2)) & 0x03);
+                        pageStatusBits = (int)((pageStatus[0] >> (i * 2)) & 0x03);
                     } else {
-                        pageStatusNibble = (int)((pageStatus[1] >> (i - 32) * 2) & 0x03);
+                        pageStatusBits = (int)((pageStatus[1] >> (i - 32) * 2) & 0x03);
                     }
 
-                    if (pageStatusNibble == 1) {
+                    if (pageStatusBits == 1) {
                         row.Cells[2 + i].Style.BackColor = Color.Yellow;
                     }
-                    else if (pageStatusNibble == 2) {
+                    else if (pageStatusBits == 2) {
                         row.Cells[2 + i].Style.BackColor = Color.Orange;
                     }
-                    else if (pageStatusNibble == 3) {
+                    else if (pageStatusBits == 3) {
                         row.Cells[2 + i].Style.BackColor = Color.Brown;
                     }
                 }
@@ -230,7 +230,7 @@ namespace ImageTool
                 long blksTotal = deviceInfo.FlashTargets * deviceInfo.FlashLunsPerTarget * deviceInfo.FlashBlocksPerLun;
                 uint pageAddr = 0;
                 byte blkStatus;
-                DateTime dateTimeBeforScan = DateTime.Now;
+                DateTime dateTimeBeforeScan = DateTime.Now;
                 for (uint i = 0; i < blksTotal; i++)
                 {
                     if (backgroundWorker_Scan.CancellationPending)
@@ -276,10 +276,10 @@ namespace ImageTool
                         }
 
                     }
-                    HandleUpdateAttachProgress((int)((i + 1) * 100 / blksTotal));
+                    HandleUpdateScanProgress((int)((i + 1) * 100 / blksTotal));
                 }
 
-                string timeDiff = GetDateTimeDiff(dateTimeBeforScan, DateTime.Now);
+                string timeDiff = GetDateTimeDiff(dateTimeBeforeScan, DateTime.Now);
                 Console.WriteLine("SCAN time eplased for {0} blocks: {1}", blksTotal, timeDiff);
                 Console.WriteLine("* Bad blocks: {0}", badBlkCnt);
                 Console.WriteLine("* Weak blocks: {0}", weakBlkCnt);
@@ -407,7 +407,7 @@ namespace ImageTool
         private void backgroundWorker_Mark_DoWork(object sender, DoWorkEventArgs e)
         {
             int errorCode = 0;
-            int _errorCode = 0;
+            int lastErrorCode = 0;
             bool bMarkBad = (bool)e.Argument;
 
             try {
@@ -456,7 +456,7 @@ namespace ImageTool
                     }
                     errorCode = mDownloadInterface.Download_UsbMarkBadBlock(pageAddr, bMarkBad);
                     if (errorCode != ErrorOk) {
-                        _errorCode = errorCode;
+                        lastErrorCode = errorCode;
                         AlarmUtils.HandleAlarm(this, AlarmLevel.Error, "Fail to mark block {0} {1}: {2}!", pageAddr, bMarkBad ? "bad" : "good", UErrno.GetErrorText(errorCode));
                     }
                     else {
@@ -464,7 +464,7 @@ namespace ImageTool
                     }
                 }
 
-                e.Result = _errorCode;
+                e.Result = lastErrorCode;
             } catch (System.Exception ex) {
                 Console.WriteLine("Fail to mark block {0}: {1}!", bMarkBad ? "bad" : "good", ex.Message);
                 e.Result = ErrorInternal;

@@ -274,7 +274,7 @@ namespace ImageTool
         {
             int ret;
 
-            bool Rx_Tx_Flag = (bool)e.Argument;
+            bool is_read = (bool)e.Argument;
 
             this.UpdateNorButtonStatus(false);
 
@@ -321,7 +321,7 @@ namespace ImageTool
                         return;
                     }
 
-                    if (Rx_Tx_Flag == true)
+                    if (is_read)
                         ret = this.UsbNorRxStatus();
                     else
                         ret = this.UsbNorTxStatus();
@@ -350,7 +350,7 @@ namespace ImageTool
                         return;
                     }
 
-                    if (Rx_Tx_Flag == true)
+                    if (is_read)
                         ret = this.XmNorRxStatus();
                     else
                         ret = this.XmNorTxStatus();
@@ -361,7 +361,7 @@ namespace ImageTool
             catch (Exception ex)
             {
                 this.mDownloadInterface.Download_UpdateLog(String.Format("{0} NOR flash register exception: {1}\n",
-                    Rx_Tx_Flag ? "Read" : "Write", ex.Message));
+                    is_read ? "Read" : "Write", ex.Message));
                 e.Result = 238;
             }
         }

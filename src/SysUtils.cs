@@ -29,10 +29,10 @@ namespace ImageTool
 			return buf;
 		}
 
-		public static byte[] Memcpy(byte[] dest, int destOffet, byte[] src, int srcOffset, int num)
+		public static byte[] Memcpy(byte[] dest, int destOffset, byte[] src, int srcOffset, int num)
 		{
 			for (uint i = 0; i < num; i++) {
-				dest[i + destOffet] = src[i + srcOffset];
+				dest[i + destOffset] = src[i + srcOffset];
 			}
 			return dest;
 		}

@@ -1100,8 +1100,8 @@ namespace ImageTool
 			mSerialPort.DiscardInBuffer();
 			mSerialPort.DiscardOutBuffer();
 			WriteBuffer(mTxBuffer, 9);
-			uint timeout_us = Math.Max(((size / PageSize1KB) == 0 ? 1 : (size / PageSize1KB) + 1), Timeout_Default + 4900); // + 5 sec
-			int retVal = ReadByte(ref value, timeout_us);
+			uint timeout = Math.Max(((size / PageSize1KB) == 0 ? 1 : (size / PageSize1KB) + 1), Timeout_Default + 4900); // + 5 sec
+			int retVal = ReadByte(ref value, timeout);
 			if (retVal == ErrorCode.CODE_OK)
 			{
 				if (value == XM_CHKSM)
@@ -1732,8 +1732,8 @@ namespace ImageTool
 			mSerialPort.DiscardInBuffer();
 			mSerialPort.DiscardOutBuffer();
 			WriteBuffer(mTxBuffer, 13);
-			uint timeout_us = Math.Max(size * 10, Timeout_Default + 4900); // + 5 sec
-			int retVal = ReadByte(ref value, timeout_us);
+			uint timeout = Math.Max(size * 10, Timeout_Default + 4900); // + 5 sec
+			int retVal = ReadByte(ref value, timeout);
 			if (retVal == ErrorCode.CODE_OK)
 			{
 				if (value == DM_CHKSM)

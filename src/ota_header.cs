@@ -4,7 +4,7 @@ namespace ImageTool
 {
     public class ota_header
     {
-        byte[] lable;
+        byte[] label;
         uint header_len;
         uint check_sum;
         uint image_len;
@@ -13,7 +13,7 @@ namespace ImageTool
 
         public ota_header(byte[] label, uint ilen, uint addr, uint sum)
         {
-            this.lable = label;
+            this.label = label;
             this.image_len = ilen;
             this.flash_addr = addr;
             this.check_sum = sum;
@@ -37,8 +37,8 @@ namespace ImageTool
 
         public void store_to_file(BinaryWriter bw)
         {
-            int i = 4 - lable.Length;
-            bw.Write(lable);
+            int i = 4 - label.Length;
+            bw.Write(label);
             while (i > 0)
             {
                 bw.BaseStream.WriteByte(0);

@@ -160,7 +160,7 @@ class NandFlash:
         """Bitflips the on-chip ECC reports for a page: WARN on every 16th page of a weak block."""
         return 1 if page // self.ppb in self.weak and page % 16 == 5 else 0
 
-    def _page(self, page):
+    def _block_of(self, page):
         if not 0 <= page < self.pages:
             raise FlashError(DEV_OVERRANGE, "page 0x%X beyond 0x%X" % (page, self.pages))
         return page // self.ppb
@@ -174,7 +174,7 @@ class NandFlash:
             raise FlashError(DEV_NAND_BAD_BLOCK, "block %d is bad" % blk)
 
     def erase_block(self, page, force):
-        blk = self._page(page)
+        blk = self._block_of(page)
         self._writable()
         if not force:
             self._good(blk)
@@ -185,7 +185,7 @@ class NandFlash:
         return blk
 
     def program(self, page, data, cfg):
-        blk = self._page(page)
+        blk = self._block_of(page)
         self._writable()
         self._good(blk)
         if blk in self.fail_once and page % self.ppb == self.fail_page:
@@ -202,19 +202,19 @@ class NandFlash:
         self.p_fail = False
 
     def read(self, page):
-        self._good(self._page(page))
+        self._good(self._block_of(page))
         self.ecc = self.page_status(page)
         off = page * self.page_size
         return bytes(self.data[off:off + self.page_size])
 
     def mark_bad(self, page):
-        blk = self._page(page)
+        blk = self._block_of(page)
         self._writable()
         self.spare[blk * self.ppb * self.oob] = 0x00
         return blk
 
     def block_status(self, page):
-        blk = self._page(page)
+        blk = self._block_of(page)
         if self.is_bad(blk):
             return DEV_NAND_BAD_BLOCK, bytes(16)
         bits = 0
@@ -586,7 +586,7 @@ class Board:
                 log("DM_READ page 0x%X" % page)
                 self.reply(DM_READ, d, sum(d) & 0xFF)
             elif op == DM_CHKBAD:
-                bad = f.is_bad(f._page(page))
+                bad = f.is_bad(f._block_of(page))
                 log("DM_CHKBAD block %d -> %s" % (page // f.ppb, "bad" if bad else "good"))
                 self.reply(DM_CHKBAD, DEV_NAND_BAD_BLOCK if bad else 0)
             elif op == DM_MKBAD:
@@ -597,7 +597,7 @@ class Board:
                 log("DM_CHKBLK block %d -> 0x%02X %s" % (page // f.ppb, st, pages[::-1].hex()))
                 self.reply(DM_CHKBLK, st, pages)
             elif op == DM_CHKPAGE:
-                f._good(f._page(page))
+                f._good(f._block_of(page))
                 st = f.page_status(page)
                 log("DM_CHKPAGE page 0x%X -> %d" % (page, st))
                 self.reply(DM_CHKPAGE, st)
