@@ -181,7 +181,7 @@ namespace ImageTool
                 }
                 else
                 {
-                    rtSettings.EraseSizeKB = 4;
+                    rtSettings.EraseSizeKB = DefaultEraseSizeKB;
                 }
 
                 rtSettings.BootConfig = (toolStripMenuItem_ResetAfterDownload.Checked ?
@@ -459,10 +459,10 @@ namespace ImageTool
             protection = 0;
             isLocked = false;
 
-            if ((rc = mXModem.ReadStatusRegister(ref data, 5, 1)) > 0)
+            if ((rc = mXModem.ReadStatusRegister(ref data, FlashUtils.NOR_CMD_READ_STATUS_REGISTER1, 1)) > 0)
             {
                 protection = data;
-                if ((protection & 0x3C) != 0)
+                if ((protection & FlashUtils.NOR_STATUS_REGISTER1_BP_MASK) != 0)
                 {
                     // Block Protect Bits are not all-zero.
                     isLocked = true;
@@ -537,7 +537,7 @@ namespace ImageTool
             int rc = -1;
             byte[] data = new byte[1] { protection };
 
-            if (mXModem.WriteStatusRegister(1, 1, data) > 0)
+            if (mXModem.WriteStatusRegister(FlashUtils.NOR_CMD_WRITE_STATUS_REGISTER1, 1, data) > 0)
             {
                 rc = 1;
             }

@@ -529,7 +529,7 @@ namespace ImageTool
             {
                 Download_UpdateLog("* BootMediaType:NAND\n");
                 Download_UpdateLog(String.Format("* FlashMID:0x{0:X2}\n", mDeviceInfo.FlashMID));
-                if (mDeviceInfo.FlashMID == 0x2c)
+                if (mDeviceInfo.FlashMID == FlashUtils.NAND_MFG_MICRON)
                 {
                     Download_UpdateLog(String.Format("* FlashDID:0x{0:X4}\n", mDeviceInfo.FlashDID));
                 }
@@ -608,12 +608,12 @@ namespace ImageTool
 
             if (UBurn_IsNand())
             {
-                byte blkprot = 0x38;
-                if ((mDeviceInfo.FlashMID == 0xEF) || (mDeviceInfo.FlashMID == 0x2C))
+                byte blkprot = FlashUtils.NAND_REG_PROTECTION_BP_MASK;
+                if ((mDeviceInfo.FlashMID == FlashUtils.NAND_MFG_WINBOND) || (mDeviceInfo.FlashMID == FlashUtils.NAND_MFG_MICRON))
                 {
-                    blkprot = 0x78;
+                    blkprot = FlashUtils.NAND_REG_PROTECTION_BP_MASK_WINBOND_MICRON;
                 }
-                ret = mUBurn.NAND_ReadStatusRegister(0xf, 0xa0, out protection);
+                ret = mUBurn.NAND_ReadStatusRegister(FlashUtils.NAND_CMD_GET_FEATURES, FlashUtils.NAND_REG_PROTECTION, out protection);
                 if ((ret == UErrno.OK) && ((protection & blkprot) != 0))
                 {
                     isLocked = true;
@@ -622,8 +622,8 @@ namespace ImageTool
             else
             {
                 byte[] rdr = new byte[2];
-                byte blkprot = 0x3C;
-                ret = mUBurn.NOR_ReadStatusRegister(ref rdr, 5, 1);
+                byte blkprot = FlashUtils.NOR_STATUS_REGISTER1_BP_MASK;
+                ret = mUBurn.NOR_ReadStatusRegister(ref rdr, FlashUtils.NOR_CMD_READ_STATUS_REGISTER1, 1);
                 if (ret == UErrno.OK)
                 {
                     protection = rdr[0];
@@ -699,13 +699,13 @@ namespace ImageTool
 
             if (UBurn_IsNand())
             {
-                ret = mUBurn.NAND_WriteStatusRegister(0x1f, 0xa0, protection);
+                ret = mUBurn.NAND_WriteStatusRegister(FlashUtils.NAND_CMD_SET_FEATURES, FlashUtils.NAND_REG_PROTECTION, protection);
             }
             else
             {
                 byte[] protections = new byte[1];
                 protections[0] = protection;
-                ret = mUBurn.NOR_WriteStatusRegister(1, 1, protections);
+                ret = mUBurn.NOR_WriteStatusRegister(FlashUtils.NOR_CMD_WRITE_STATUS_REGISTER1, 1, protections);
             }
 
             return ret;

@@ -8,9 +8,9 @@ namespace ImageTool
 {
     public partial class NandBbmForm : Form
     {
-        private const int ErrorOk = 0;
-        private const int ErrorAbort = 304;
-        private const int ErrorInternal = 494;
+        private const int ErrorOk = UErrno.OK;
+        private const int ErrorAbort = UErrno.SYS_CANCEL;
+        private const int ErrorInternal = UErrno.SYS_UNKNOWN;
 
         private DownloadInterface mDownloadInterface;
         private WaitForm mWaitForm;
@@ -58,7 +58,7 @@ namespace ImageTool
 
         private string GetBlockAddressDisplayText(uint block) {
             UDeviceInfo deviceInfo = mDownloadInterface.Download_UsbGetDeviceInfo();
-            uint addr = block * deviceInfo.FlashBlockSize + 0x08000000u;
+            uint addr = block * deviceInfo.FlashBlockSize + UBurn.FLASH_BASE_ADDR;
             uint page = block * (deviceInfo.FlashBlockSize / deviceInfo.FlashPageSize);
             return string.Format("0x{0:X8} (0x{1:X6} - {2})", addr, page, block);
         }
@@ -116,7 +116,7 @@ namespace ImageTool
             row.Tag = block;
             row.Visible = checkBox_ShowBadAndWeakBlocksOnly.Checked ? status != 0 : true;
             row.Cells[1].Value = GetBlockAddressDisplayText(block);
-            row.Cells[1].Tag = (status != 0) ? 0x0025 : 0x0000;
+            row.Cells[1].Tag = (status != 0) ? UErrno.DEV_NAND_BAD_BLOCK : UErrno.OK;
             if (status != 0) {
                 row.Cells[1].Style.BackColor = Color.Red;
             }
@@ -137,16 +137,16 @@ namespace ImageTool
             row.Cells[1].Tag = (int)blockStatus;
 
             if (blockStatus != 0) {
-                if (blockStatus == 0x25) {
+                if (blockStatus == UErrno.DEV_NAND_BAD_BLOCK) {
                     row.Cells[1].Style.BackColor = Color.Red;
                 }
-                else if (blockStatus == 0x27) {
+                else if (blockStatus == UErrno.DEV_NAND_BITFLIP_WARN) {
                     row.Cells[1].Style.BackColor = Color.Yellow;
                 }
-                else if (blockStatus == 0x28) {
+                else if (blockStatus == UErrno.DEV_NAND_BITFLIP_ERROR) {
                     row.Cells[1].Style.BackColor = Color.Orange;
                 }
-                else if (blockStatus == 0x29) {
+                else if (blockStatus == UErrno.DEV_NAND_BITFLIP_FATAL) {
                     row.Cells[1].Style.BackColor = Color.Brown;
                 }
                 else {
@@ -154,24 +154,24 @@ namespace ImageTool
                 }
             }
 
-            if (blockStatus == 0x27 || blockStatus == 0x28 || blockStatus == 0x29) {
+            if (blockStatus == UErrno.DEV_NAND_BITFLIP_WARN || blockStatus == UErrno.DEV_NAND_BITFLIP_ERROR || blockStatus == UErrno.DEV_NAND_BITFLIP_FATAL) {
                 // 2 bits per page, 32 pages in each 64-bit word: the two words hold 64 pages
                 int pageStatusBits = 0;
 
                 for (int i = 0; i < deviceInfo.FlashPagesPerBlock && i < 64; ++i) {
                     if (i < 32) {
-                        pageStatusBits = (int)((pageStatus[0] >> (i * 2)) & 0x03);
+                        pageStatusBits = (int)((pageStatus[0] >> (i * 2)) & UBurn.NAND_PAGE_STATUS_MASK);
                     } else {
-                        pageStatusBits = (int)((pageStatus[1] >> (i - 32) * 2) & 0x03);
+                        pageStatusBits = (int)((pageStatus[1] >> (i - 32) * 2) & UBurn.NAND_PAGE_STATUS_MASK);
                     }
 
-                    if (pageStatusBits == 1) {
+                    if (pageStatusBits == UBurn.NAND_PAGE_STATUS_WARN) {
                         row.Cells[2 + i].Style.BackColor = Color.Yellow;
                     }
-                    else if (pageStatusBits == 2) {
+                    else if (pageStatusBits == UBurn.NAND_PAGE_STATUS_ERROR) {
                         row.Cells[2 + i].Style.BackColor = Color.Orange;
                     }
-                    else if (pageStatusBits == 3) {
+                    else if (pageStatusBits == UBurn.NAND_PAGE_STATUS_FATAL) {
                         row.Cells[2 + i].Style.BackColor = Color.Brown;
                     }
                 }
@@ -247,10 +247,10 @@ namespace ImageTool
                         if (errorCode == ErrorOk) {
                             BeginInvoke(new UpdateFlashDetailedBlockInfoDelegate(UpdateFlashDetailedBlockInfo), new Object[] { i, blkStatus, pageStatusArray });
 
-                            if (blkStatus == 0x25) {
+                            if (blkStatus == UErrno.DEV_NAND_BAD_BLOCK) {
                                 Console.WriteLine("Bad block detected: 0x{0:X8}", pageAddr);
                                 badBlkCnt++;
-                            } else if ((blkStatus == 0x27) || (blkStatus == 0x28) || (blkStatus == 0x29)) {
+                            } else if ((blkStatus == UErrno.DEV_NAND_BITFLIP_WARN) || (blkStatus == UErrno.DEV_NAND_BITFLIP_ERROR) || (blkStatus == UErrno.DEV_NAND_BITFLIP_FATAL)) {
                                 Console.WriteLine("Weak block detected: 0x{0:X8}", pageAddr);
                                 weakBlkCnt++;
                             }
@@ -440,12 +440,12 @@ namespace ImageTool
                     uint pageAddr = (uint)row.Tag * deviceInfo.FlashBlockSize / deviceInfo.FlashPageSize;
                     int blkStatus = (int)row.Cells[1].Tag;
                     if (bMarkBad) {
-                        if (blkStatus == 0x25) {
+                        if (blkStatus == UErrno.DEV_NAND_BAD_BLOCK) {
                             continue;
                         }
                     }
                     else {
-                        if (blkStatus != 0x25) {
+                        if (blkStatus != UErrno.DEV_NAND_BAD_BLOCK) {
                             continue;
                         }
                     }
@@ -499,7 +499,7 @@ namespace ImageTool
             dataGridView.SuspendLayout();
             foreach (DataGridViewRow row in dataGridView.Rows) {
                 int blkStatus = (int)(row.Cells[1].Tag);
-                if (bChecked && (blkStatus == 0x00)) {
+                if (bChecked && (blkStatus == UErrno.OK)) {
                     row.Visible = false;
                 }
                 else {

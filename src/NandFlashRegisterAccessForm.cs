@@ -78,13 +78,13 @@ namespace ImageTool
                 if (!mDownloadInterface.Download_IsSerialPortOpen())
                 {
                     AlarmUtils.HandleAlarm(this, AlarmLevel.Error, "Serial port unexpectedly closed!");
-                    e.Result = 261;
+                    e.Result = UErrno.SYS_HW;
                     return;
                 }
 
                 if (backgroundWorker_NandOpStatusReg.CancellationPending)
                 {
-                    e.Result = 304;
+                    e.Result = UErrno.SYS_CANCEL;
                     return;
                 }
 
@@ -97,20 +97,20 @@ namespace ImageTool
 
                 if (backgroundWorker_NandOpStatusReg.CancellationPending)
                 {
-                    e.Result = 304;
+                    e.Result = UErrno.SYS_CANCEL;
                     return;
                 }
 
                 if (mDownloadInterface.Download_UsbGetDeviceInfo().BootMediaType != PrivevioFlashType.NAND)
                 {
                     AlarmUtils.HandleAlarm(this, AlarmLevel.Warning, "Flash type not match, it is actually NOR flash on device!");
-                    e.Result = 259;
+                    e.Result = UErrno.SYS_PARAM;
                     return;
                 }
 
                 if (backgroundWorker_NandOpStatusReg.CancellationPending)
                 {
-                    e.Result = 304;
+                    e.Result = UErrno.SYS_CANCEL;
                     return;
                 }
 
@@ -128,14 +128,14 @@ namespace ImageTool
             }catch(Exception exception)
             {
                 Console.WriteLine("{0} NAND flash register exception: {1}", is_read ? "Read" : "Write", exception.Message);
-                e.Result = 238;
+                e.Result = UErrno.DEV_UNKNOWN;
                 return;
             }
         }
 
         private void backgroundWorker_NandOpStatusReg_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            int result = (e.Error == null) ? (int)e.Result : 238;
+            int result = (e.Error == null) ? (int)e.Result : UErrno.DEV_UNKNOWN;
             string log;
 
             mDownloadInterface.Download_CloseSerialPort();
@@ -146,7 +146,7 @@ namespace ImageTool
             {
                 log = "NAND flash register access done\n";
             }
-            else if (result == 304)
+            else if (result == UErrno.SYS_CANCEL)
             {
                 log = "NAND flash register access aborted\n";
             }
@@ -181,61 +181,61 @@ namespace ImageTool
         //status register value returned as hex string
         private int UsbNandRxStatus()
         {
-            byte cmd = 0x0F;
-            byte addr = 0xC0;
+            byte cmd = FlashUtils.NAND_CMD_GET_FEATURES;
+            byte addr = FlashUtils.NAND_REG_STATUS;
             UDeviceInfo device_info = mDownloadInterface.Download_UsbGetDeviceInfo();
             int ret = UErrno.OK;
 
             if (comboBox_NandRxStsRegCmd.SelectedIndex == 1)  // READ_INTERNAL_ECC
             {
-                if (device_info.FlashMID == 0xC2)  //Macronix
+                if (device_info.FlashMID == FlashUtils.NAND_MFG_MACRONIX)  //Macronix
                 {
                     cmd = 0x7C;
                     addr = 0x00;
                 }
                 else
                 {
-                    ret = 259;
+                    ret = UErrno.SYS_PARAM;
                 }
             }
             else //GET_FEATURE
             {
-                cmd = 0x0F;
+                cmd = FlashUtils.NAND_CMD_GET_FEATURES;
                 switch (comboBox_NandRxStsRegAddr.SelectedIndex)
                 {
                     case 0:
-                        addr = 0xA0;
+                        addr = FlashUtils.NAND_REG_PROTECTION;
                         break;
                     case 1:
-                        addr = 0xB0;
+                        addr = FlashUtils.NAND_REG_FEATURE;
                         break;
                     case 2:
-                        addr = 0xC0;
+                        addr = FlashUtils.NAND_REG_STATUS;
                         break;
                     case 3:
-                        if (device_info.FlashMID == 0xE5 ||
-                            device_info.FlashMID == 0xC8 ||
-                            device_info.FlashMID == 0x2C)
+                        if (device_info.FlashMID == FlashUtils.NAND_MFG_DOSILICON ||
+                            device_info.FlashMID == FlashUtils.NAND_MFG_GIGADEVICE ||
+                            device_info.FlashMID == FlashUtils.NAND_MFG_MICRON)
                         {
                             addr = 0xD0;  //read by OEM definition
                         }
                         else
                         {
-                            ret = 259;
+                            ret = UErrno.SYS_PARAM;
                         }
                         break;
                     case 4:
-                        if (device_info.FlashMID == 0xC8)
+                        if (device_info.FlashMID == FlashUtils.NAND_MFG_GIGADEVICE)
                         {
                             addr = 0xF0;  //read by OEM definition
                         }
                         else
                         {
-                            ret = 259;
+                            ret = UErrno.SYS_PARAM;
                         }
                         break;
                     default:
-                        ret = 259;
+                        ret = UErrno.SYS_PARAM;
                         break;
                 }
             }
@@ -266,7 +266,7 @@ namespace ImageTool
         //status register value convert from hex string
         private int UsbNandTxStatus()
         {
-            byte cmd = 0x1F;  //SET_FEATURES
+            byte cmd = FlashUtils.NAND_CMD_SET_FEATURES;  //SET_FEATURES
             byte addr = 0xFF;
             UDeviceInfo device_info = mDownloadInterface.Download_UsbGetDeviceInfo();
             int ret = UErrno.OK;
@@ -274,25 +274,25 @@ namespace ImageTool
             switch (comboBox_NandTxStsRegAddr.SelectedIndex)
             {
                 case 0:
-                    addr = 0xA0;
+                    addr = FlashUtils.NAND_REG_PROTECTION;
                     break;
                 case 1:
-                    addr = 0xB0;
+                    addr = FlashUtils.NAND_REG_FEATURE;
                     break;
                 case 2:
-                    if (device_info.FlashMID == 0xE5 ||
-                        device_info.FlashMID == 0xC8 ||
-                        device_info.FlashMID == 0x2C)
+                    if (device_info.FlashMID == FlashUtils.NAND_MFG_DOSILICON ||
+                        device_info.FlashMID == FlashUtils.NAND_MFG_GIGADEVICE ||
+                        device_info.FlashMID == FlashUtils.NAND_MFG_MICRON)
                     {
                         addr = 0xD0;  //write by OEM definition
                     }
                     else
                     {
-                        ret = 259;
+                        ret = UErrno.SYS_PARAM;
                     }
                     break;
                 default:
-                    ret = 259;
+                    ret = UErrno.SYS_PARAM;
                     break;
             }
 
@@ -304,7 +304,7 @@ namespace ImageTool
                     val = Convert.ToByte(textBox_NandTxStsRegVal.Text, 16);
                 }catch(Exception)
                 {
-                    ret = 259;
+                    ret = UErrno.SYS_PARAM;
                 }
                 
                 if (ret == UErrno.OK)

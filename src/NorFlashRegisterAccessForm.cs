@@ -291,7 +291,7 @@ namespace ImageTool
                 {
                     if (this.backgroundWorker_OpStatusReg.CancellationPending)
                     {
-                        e.Result = 304;
+                        e.Result = UErrno.SYS_CANCEL;
                         return;
                     }
 
@@ -304,20 +304,20 @@ namespace ImageTool
 
                     if (this.backgroundWorker_OpStatusReg.CancellationPending)
                     {
-                        e.Result = 304;
+                        e.Result = UErrno.SYS_CANCEL;
                         return;
                     }
 
                     if (this.mDownloadInterface.Download_UsbGetDeviceInfo().BootMediaType != PrivevioFlashType.NOR)
                     {
-                        e.Result = 259;
+                        e.Result = UErrno.SYS_PARAM;
                         AlarmUtils.HandleAlarm(this, AlarmLevel.Warning, "Flash type not match, it is actually NAND flash on device!");
                         return;
                     }
 
                     if (this.backgroundWorker_OpStatusReg.CancellationPending)
                     {
-                        e.Result = 304;
+                        e.Result = UErrno.SYS_CANCEL;
                         return;
                     }
 
@@ -362,18 +362,18 @@ namespace ImageTool
             {
                 this.mDownloadInterface.Download_UpdateLog(String.Format("{0} NOR flash register exception: {1}\n",
                     is_read ? "Read" : "Write", ex.Message));
-                e.Result = 238;
+                e.Result = UErrno.DEV_UNKNOWN;
             }
         }
 
         private void backgroundWorker_OpStatusReg_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            int ret = (e.Error == null) ? (int)e.Result : 238;
+            int ret = (e.Error == null) ? (int)e.Result : UErrno.DEV_UNKNOWN;
 
             this.mDownloadInterface.Download_CloseSerialPort();
             this.UpdateNorButtonStatus(true);
 
-            if ((ret == 304 && this.mDownloadInterface.Download_IsUsb())
+            if ((ret == UErrno.SYS_CANCEL && this.mDownloadInterface.Download_IsUsb())
                 || (ret == -100 && (this.mDownloadInterface.Download_IsUsb() == false)))
             {
                 this.mDownloadInterface.Download_UpdateLog("WARN: NOR flash register access aborted!\n");

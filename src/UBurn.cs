@@ -328,7 +328,7 @@ namespace ImageTool
 				checksum += buf[i + index];
 			}
 			if (checksum == expected)
-				retVal = 0;
+				retVal = ErrorCode.CODE_OK;
 
 			return retVal;
 		}

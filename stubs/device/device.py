@@ -72,8 +72,8 @@ class NorFlash:
         return self.sr[0] & 0x3C != 0       # BP bits set: the whole flash is protected
 
     def query(self):
-        return dict(mid=0xEF, did=0x4017, mfg="WINBOND", model="STANDIN-NOR-64M", page=1024,
-                    oob=0, ppb=self.sector // 1024, blocks=self.size // self.sector, maxbad=0)
+        return dict(mid=0xEF, did=0x4017, mfg="WINBOND", model="STANDIN-NOR-64M", page=self.page_size,
+                    oob=0, ppb=self.sector // self.page_size, blocks=self.size // self.sector, maxbad=0)
 
     def _range(self, off, n):
         if off < 0 or n < 0 or off + n > self.size:
