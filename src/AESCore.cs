@@ -13,7 +13,7 @@ namespace ImageTool
             if (bits != 128 && bits != 192 && bits != 256)
                 return -2;
 
-            byte* rk = (byte*)&key->rd_key;
+            byte* rk = (byte*)key->rd_key;
             for (int i = 0; i < bits / 8; i++)
             {
                 rk[i] = userKey[i];
@@ -41,7 +41,7 @@ namespace ImageTool
         {
             byte[] userKey = new byte[(key->rounds - 6) * 4];
             byte[] block = new byte[16];
-            byte* rk = (byte*)&key->rd_key;
+            byte* rk = (byte*)key->rd_key;
             for (int i = 0; i < userKey.Length; i++)
             {
                 userKey[i] = rk[i];

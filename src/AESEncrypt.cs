@@ -11,14 +11,7 @@ namespace ImageTool
 
         public struct AES_KEY
         {
-            [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 240)]
-             [System.Runtime.CompilerServices.UnsafeValueType]
-            public   struct n
-            {
-                public uint FixedElementField;
-            }
-
-            public n rd_key;
+            public fixed uint rd_key[60];
             public int rounds;
         }
 

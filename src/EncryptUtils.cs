@@ -16,7 +16,7 @@ namespace ImageTool
       public static byte[] Encrypt(byte[] src, int key)
       {
           string strkey = key.ToString("X8");
-          byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0,8));
+          byte[] des_key = Encoding.UTF8.GetBytes(strkey);
 
           MemoryStream srcStream = new MemoryStream(src);
           MemoryStream decStream = new MemoryStream();
@@ -51,7 +51,7 @@ namespace ImageTool
       public static byte[] Decrypt(byte[] src, int key)
       {
           string strkey = key.ToString("X8");
-          byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0, 8));
+          byte[] des_key = Encoding.UTF8.GetBytes(strkey);
 
           MemoryStream srcStream = new MemoryStream(src);
           MemoryStream decStream = new MemoryStream();
@@ -88,7 +88,7 @@ namespace ImageTool
             string output = null;
 
             string strkey = key.ToString("X8");
-            byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0,8));
+            byte[] des_key = Encoding.UTF8.GetBytes(strkey);
 
             using (DESCryptoServiceProvider provider = new DESCryptoServiceProvider())
             {
@@ -114,7 +114,7 @@ namespace ImageTool
             string output = null;
 
             string strkey = key.ToString("X8");
-            byte[] des_key = Encoding.UTF8.GetBytes(strkey.Substring(0,8));
+            byte[] des_key = Encoding.UTF8.GetBytes(strkey);
             using (DESCryptoServiceProvider provider = new DESCryptoServiceProvider())
             {
                 byte[] src = Convert.FromBase64String(val);

@@ -20,9 +20,9 @@ namespace ImageTool
 			try
 			{
 				// The enum value's name is used as the WMI class name in the query.
-				using (var mgroot = new ManagementObjectSearcher("select * from " + hardType))
+				using (var searcher = new ManagementObjectSearcher("select * from " + hardType))
 				{
-					foreach (ManagementObject mo in mgroot.Get())
+					foreach (ManagementObject mo in searcher.Get())
 					{
 						if ((mo.Properties[propKey].Value != null) &&
 							mo.Properties[propKey].Value.ToString().Contains(pattern))
@@ -75,9 +75,9 @@ namespace ImageTool
 		{
 			bool ret = false;
 			ConnectionOptions connection = new ConnectionOptions();
-			ManagementScope Management = new ManagementScope(new ManagementPath("\\\\.\\root\\cimv2"), connection);
+			ManagementScope scope = new ManagementScope(new ManagementPath("\\\\.\\root\\cimv2"), connection);
 			ObjectQuery query = new ObjectQuery("SELECT * FROM Win32_SerialPort");
-			ManagementObjectSearcher search = new ManagementObjectSearcher(Management, query);
+			ManagementObjectSearcher search = new ManagementObjectSearcher(scope, query);
 
 			ManagementObjectCollection queryCollection = search.Get();
 			foreach (ManagementObject mo in queryCollection)
@@ -88,12 +88,12 @@ namespace ImageTool
 					mo["Caption"].ToString().Contains(string.Format("({0})", portName)) &&
 					(mo["PNPDeviceID"] != null))
 				{
-					string PNPDeviceID = mo["PNPDeviceID"].ToString();
+					string pnpDeviceID = mo["PNPDeviceID"].ToString();
 					// The IDs are written as four uppercase hex digits followed by a backslash;
 					// vid 0x0ABC and pid 0x12 give "USB\VID_0ABC&PID_0012\". Any matching port
 					// returns true. WMI errors are not caught here.
 					string pattern = string.Format("USB\\VID_{0:X4}&PID_{1:X4}\\", vid, pid);
-					if (PNPDeviceID.StartsWith(pattern))
+					if (pnpDeviceID.StartsWith(pattern))
 					{
 						ret = true;
 					}

@@ -93,10 +93,10 @@ namespace ImageTool
                 }
             }
 
-            toolStripMenuItem_ResetAfterDownload.Checked = (mRtSettings.BootConfig == (int)PrivevioBootCfg.DEFAULT ? false : true);
+            toolStripMenuItem_ResetAfterDownload.Checked = mRtSettings.BootConfig != (int)PrivevioBootCfg.DEFAULT;
 
-            rememberFlashProtectionProcessForDownloadToolStripMenuItem.Checked = (mRtSettings.FlashProtectionProcessForDownload == RtSettings.FlashProtectionProcessPrompt ? false : true);
-            rememberFlashProtectionProcessForEraseToolStripMenuItem.Checked = (mRtSettings.FlashProtectionProcessForErase == RtSettings.FlashProtectionProcessPrompt ? false : true);
+            rememberFlashProtectionProcessForDownloadToolStripMenuItem.Checked = mRtSettings.FlashProtectionProcessForDownload != RtSettings.FlashProtectionProcessPrompt;
+            rememberFlashProtectionProcessForEraseToolStripMenuItem.Checked = mRtSettings.FlashProtectionProcessForErase != RtSettings.FlashProtectionProcessPrompt;
 
             ShowTabPage(tabPage_Generate, adv);
             ShowTabPage(tabPage_Encrypt, adv);
@@ -714,7 +714,6 @@ namespace ImageTool
                 e.Result = -1;
                 HandleAlarm(AlarmLevel.Error, "UART download error:\n" + ex.Message);
             }
-            return;
         }
 
         private int download_images(BackgroundWorker worker, bool is_flashloader)
@@ -1016,7 +1015,7 @@ namespace ImageTool
 
             uint addr = Convert.ToUInt32(textBox_EraseAddr.Text, 16);
             uint sizeKB = Convert.ToUInt32(textBox_EraseSize.Text);
-            uint sizeByte = (uint)(sizeKB * 1024);
+            uint sizeByte = sizeKB * 1024;
 
             buttons_cmd(false, false);
 

@@ -65,7 +65,7 @@ namespace ImageTool
         private bool updateComListLater;
         private BackgroundWorker encrypt_worker;
         private AESEncrypt encrypt;
-        private ImageTool.EncryptMode encrypt_mode;
+        private EncryptMode encrypt_mode;
         private BackgroundWorker generate_worker;
         private SystemDataMapForm table;
         private byte[] systemData;
@@ -850,8 +850,8 @@ namespace ImageTool
                 dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexStartAddress].Tag = imgInfo.StartAddress;
                 dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexEndAddress].Value = string.Format("0x{0:X8}", imgInfo.EndAddress);
                 dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexEndAddress].Tag = imgInfo.EndAddress;
-                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].Value = mDeviceProfile.Flash == PrivevioFlashType.NAND ? true : imgInfo.FullErase;
-                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].ReadOnly = mDeviceProfile.Flash == PrivevioFlashType.NAND ? true : false;
+                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].Value = mDeviceProfile.Flash == PrivevioFlashType.NAND || imgInfo.FullErase;
+                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].ReadOnly = mDeviceProfile.Flash == PrivevioFlashType.NAND;
             }
 
             for (i = 0; i < mRtSettings.ReservedPartitions; i++)
@@ -864,8 +864,8 @@ namespace ImageTool
                 dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexStartAddress].Tag = 0;
                 dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexEndAddress].Value = null;
                 dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexEndAddress].Tag = 0;
-                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].Value = mDeviceProfile.Flash == PrivevioFlashType.NAND ? true : false;
-                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].ReadOnly = mDeviceProfile.Flash == PrivevioFlashType.NAND ? true : false;
+                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].Value = mDeviceProfile.Flash == PrivevioFlashType.NAND;
+                dataGridView1.Rows[index].Cells[ImageDownloadTableColumnIndexFullErase].ReadOnly = mDeviceProfile.Flash == PrivevioFlashType.NAND;
             }
             dataGridView1.ResumeLayout();
         }
@@ -959,7 +959,7 @@ namespace ImageTool
             
             textBox_EraseAddr.Text = string.Format("0x{0:X8}", mRtSettings.EraseAddr);
             textBox_EraseSize.Text = mRtSettings.EraseSizeKB.ToString();
-            if (mRtSettings.ExpertMode == 0L)
+            if (mRtSettings.ExpertMode == 0)
             {
                 advancedToolStripMenuItem.Visible = false;
                 button_Read.Visible = false;

@@ -22,10 +22,10 @@ namespace ImageTool
 
 		private static unsafe uint GETU32(byte* pt)
 		{
-			return (uint)(((uint)pt[0] << 24) ^
+			return ((uint)pt[0] << 24) ^
 						((uint)pt[1] << 16) ^
 						((uint)pt[2] << 8) ^
-						((uint)pt[3]));
+						((uint)pt[3]);
 		}
 
 		private static unsafe void PUTU32(byte* ct, uint st)

@@ -114,7 +114,7 @@ namespace ImageTool
             DataGridViewRow row = dataGridView.Rows[rowIdx];
 
             row.Tag = block;
-            row.Visible = checkBox_ShowBadAndWeakBlocksOnly.Checked ? status != 0 : true;
+            row.Visible = !checkBox_ShowBadAndWeakBlocksOnly.Checked || status != 0;
             row.Cells[1].Value = GetBlockAddressDisplayText(block);
             row.Cells[1].Tag = (status != 0) ? UErrno.DEV_NAND_BAD_BLOCK : UErrno.OK;
             if (status != 0) {
@@ -132,7 +132,7 @@ namespace ImageTool
             DataGridViewRow row = dataGridView.Rows[rowIdx];
 
             row.Tag = block;
-            row.Visible = checkBox_ShowBadAndWeakBlocksOnly.Checked ? blockStatus != 0 : true;
+            row.Visible = !checkBox_ShowBadAndWeakBlocksOnly.Checked || blockStatus != 0;
             row.Cells[1].Value = GetBlockAddressDisplayText(block);
             row.Cells[1].Tag = (int)blockStatus;
 

@@ -124,12 +124,10 @@ namespace ImageTool
                 }
                 
                 e.Result = ret;
-                return;
             }catch(Exception exception)
             {
                 Console.WriteLine("{0} NAND flash register exception: {1}", is_read ? "Read" : "Write", exception.Message);
                 e.Result = UErrno.DEV_UNKNOWN;
-                return;
             }
         }
 

@@ -32,7 +32,7 @@ namespace ImageTool
 			get {
 				// Multiplies page size by pages per block, so 2048 × 64 = 131072. The OOB size is
 				// not included, and the unsigned product wraps at 4 GiB.
-				return (UInt32)(FlashPageSize * FlashPagesPerBlock);
+				return FlashPageSize * FlashPagesPerBlock;
 			}
 		}
 	}

@@ -314,7 +314,7 @@ namespace ImageTool
 			mTxBuffer[len++] = (byte)((countOf4KB >> 16) & 0xFF);
 			mTxBuffer[len++] = (byte)((countOf4KB >> 24) & 0xFF);
 
-			int timeout = (int)Math.Min((long)Timeout_Erase + (long)countOf4KB * Timeout_ErasePer4KB, int.MaxValue);
+			int timeout = (int)Math.Min(Timeout_Erase + (long)countOf4KB * Timeout_ErasePer4KB, int.MaxValue);
 
 			try
 			{
@@ -471,7 +471,7 @@ namespace ImageTool
 			mTxBuffer[len++] = (byte)((length >> 16) & 0xFF);
 			mTxBuffer[len++] = (byte)((length >> 24) & 0xFF);
 
-			int timeout = (int)Math.Min((long)Timeout_Checksum + (long)(length / PageSize + 1) * Timeout_ChecksumPerKB, int.MaxValue);
+			int timeout = (int)Math.Min(Timeout_Checksum + (long)(length / PageSize + 1) * Timeout_ChecksumPerKB, int.MaxValue);
 
 			try
 			{
