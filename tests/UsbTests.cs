@@ -9,7 +9,7 @@ namespace ImageTool.Tests
     // USB download mode against the board stand-in, through the window as a user drives it.
     public class UsbTests
     {
-        private const int Enabled = 0, ImagePath = 2, End = 5;
+        private const int Enabled = 0, ImagePath = 2;
 
         // Opens the profile, picks the board's port and puts the images in the grid's first rows; a null image leaves its row off.
         public static Window Ready(WorkFolder folder, string profile, string port, params string[] images)
@@ -53,7 +53,7 @@ namespace ImageTool.Tests
                 string app = folder.Image("app.bin", 70001, 2);
                 using (Window window = Ready(folder, folder.Profile("nor.rdev"), "COM7", boot, app))
                 {
-                    System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true; // as under a debugger; the next window turns it off
+                    Control.CheckForIllegalCrossThreadCalls = true; // as under a debugger; the next window turns it off
                     Download(window);
                     Assert.Contains("* BootMediaType:NOR", window.Log);
                     Assert.Contains("boot download done.", window.Log);

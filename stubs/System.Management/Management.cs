@@ -104,7 +104,6 @@ namespace System.Management
 		public object this[string propertyName]
 		{
 			get { return properties[propertyName].Value; }
-			set { properties[propertyName].Value = value; }
 		}
 	}
 
@@ -117,8 +116,6 @@ namespace System.Management
 		private readonly List<ManagementObject> objects;
 
 		internal ManagementObjectCollection(List<ManagementObject> objects) { this.objects = objects; }
-
-		public int Count { get { return objects.Count; } }
 
 		public IEnumerator GetEnumerator() { return objects.GetEnumerator(); }
 
@@ -207,8 +204,6 @@ namespace System.Management
 	{
 		private const int PollMilliseconds = 2000;
 		private ManualResetEvent stopped;
-
-		public ManagementEventWatcher() { }
 
 		public EventQuery Query { get; set; }
 
