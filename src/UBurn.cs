@@ -294,15 +294,7 @@ namespace ImageTool
 				{
 					len += mSerialPort.Read(buf, offset + len, size - len);
 				}
-				if (len == size)
-				{
-					retVal = ErrorCode.CODE_OK;
-				}
-				else
-				{
-					Console.WriteLine("Serial port read error: expected data size {0} got {1}", size, len);
-					retVal = ErrorCode.CODE_PROTOCOL_DATA_LENGTH;
-				}
+				retVal = ErrorCode.CODE_OK;
 			}
 			catch (Exception e)
 			{
